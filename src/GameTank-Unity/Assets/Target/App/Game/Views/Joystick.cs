@@ -1,0 +1,38 @@
+using UnityEngine;
+using SC.View;
+using SC.Basic.Math;
+using SC.Basic.Tween;
+using SC.UnityExtention;
+using SC.Asset.GameExtention;
+using Assets.Target.App.Game.DataProxys;
+using Target.App.Game.DataProxys;
+using ArraySolo = SC.UnityExtention.ArraySolo;
+using BundleResource = SC.Basic.BundleResource;
+
+namespace Target.App.Game.Views
+{
+    public class Joystick:UIView
+    {
+        GameObject _touch;//, touch;
+        GameObject _base;//, base;
+        GameObject _halo;//, halo;
+        protected override void OnInitialize()
+        {
+                    base.OnInitialize();
+            AssetPath = "uicommon/prefab/joystick.assetbundle";
+                string name = FileExtension.GetAssetNameFromBundleName(AssetPath);
+                UnityEngine.GameObject asset = BundleResource.AssetLoader.LoadAsset<UnityEngine.GameObject>(BundleResource.ManifestType.ui, AssetPath, name);
+                if(null != asset)
+                {
+                	Root = GameObjectExtension.Clone(asset);
+                }
+                if(null == Root)
+                {
+                	return;
+                }
+            _touch = Root.transform.Find( "touch" )?.gameObject;
+            _base = Root.transform.Find( "base" )?.gameObject;
+            _halo = Root.transform.Find( "halo" )?.gameObject;
+        }
+    }
+}

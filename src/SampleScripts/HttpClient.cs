@@ -1,0 +1,34 @@
+using UnityEngine;
+using Assets.Target.App.Game.Systems.Device;
+
+namespace Assets.Target.App.Game.Systems.Net
+{
+	public class HttpClient
+	{
+		protected int mDefaultTimeout = 15;
+		protected string mEndpoint = "http://game-server.example/www/json.php";
+
+		public HttpClient (NetSystem netSystem)
+		{
+			NetSys = netSystem;
+		}
+			
+		public string Endpoint {
+			get { return mEndpoint; }
+		}
+
+
+		public int DefaultTimeout {
+			get { return mDefaultTimeout; }
+			set { mDefaultTimeout = value; }
+		}
+
+		public HttpRequest Request(string name) {
+			return new HttpRequest (this, name);
+		}
+
+		public NetSystem NetSys {			
+			get; private set;
+		}		
+	}
+}
