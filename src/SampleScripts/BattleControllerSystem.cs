@@ -1,7 +1,9 @@
 using SC.App;
-using SC.Basic.Cryption;
 using SC.Basic.Logging;
 using SC.Network;
+using Sfs2X.Entities.Data;
+using Assets.Target.App.Game.Systems.Session;
+using Target.App.Game.Views;
 using com.chameleon.moba.entitys;
 
 namespace Assets.Target.App.Game.Systems.Battle
@@ -21,7 +23,36 @@ namespace Assets.Target.App.Game.Systems.Battle
 			}
 		}	
 
-		public void Match() {			
+		public void Match() {
+			MatchWindow.Instance.SetUserCount (0, BattleRoomAgent.ROOM_SIZE);
+			mRoomAgent.NetworkClientStateChanged = (oldState, newState) => {
+				if (newState == NetworkClientState.Connected) {
+					var user = Manager.Acquire<SessionSystem> ().User;
+					mRoomAgent.login (BattleRoomAgent.ZONE, user.UserID.ToString (), user.Nickname, new SFSObject ());
+				}
+			};
+			mRoomAgent.LoginStateChanged = (oldState, newState) => {
+				if (newState == UserLoginState.Logined) {
+					mRoomAgent.joinRoom ();
+				}
+			};
+			mRoomAgent.RoomStateChanged = (oldState, newState) => {
+				if (newState == RoomState.Joined) {
+					MatchWindow.Instance.SetUserCount (mRoomAgent.UserCount, BattleRoomAgent.ROOM_SIZE);
+					MatchWindow.Instance.Hide ();
+				}
+			};
+			mRoomAgent.connect (BattleRoomAgent.Host, BattleRoomAgent.Port);
+		}
+
+		public void QuitBattle(bool flag) {
+			mRoomAgent.leaveRoom ();
+			mRoomAgent.disconnect ();
+			mRoomAgent = new BattleRoomAgent ();
+		}
+
+		protected override void OnUpdate(float delta) {
+			mRoomAgent.Update (delta);
 		}
 	}
 }

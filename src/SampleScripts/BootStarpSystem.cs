@@ -1,6 +1,5 @@
 using Assets.Target.App.Game.Systems.Login;
 using SC.App;
-using SC.Performance;
 
 namespace Assets.Target.App.Game.Systems.BootStarp
 {	

@@ -1,4 +1,5 @@
 using SC.App;
+using Assets.Target.App.Game.Systems.Battle;
 using Target.App.Game.Views;
 using SC.Sync;
 
@@ -21,10 +22,16 @@ namespace Assets.Target.App.Game.Systems.GameLobby
 			mLobbyWindow.Show ();
 		}
 
+		public GameLobbyWindow targetWindow {
+			get { return mLobbyWindow; }
+		}
+
 		public void ShowChangeName() {
+			CreateView<ChangeNicknameWindow> ();
 		}
 
 		public void Match() {
+			Manager.Acquire<BattleControllerSystem> ().Match ();
 		}
 	}
 }

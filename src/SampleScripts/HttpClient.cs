@@ -1,5 +1,6 @@
 using UnityEngine;
-using Assets.Target.App.Game.Systems.Device;
+using Assets.Target.App.Game.Systems.Session;
+using UniRx;
 
 namespace Assets.Target.App.Game.Systems.Net
 {
@@ -11,6 +12,19 @@ namespace Assets.Target.App.Game.Systems.Net
 		public HttpClient (NetSystem netSystem)
 		{
 			NetSys = netSystem;
+			singleton = this;
+		}
+
+		public static HttpClient singleton {
+			get; private set;
+		}
+
+		public UserSession Session {
+			get { return NetSys.Manager.Acquire<SessionSystem> ().User; }
+		}
+
+		public void SendCommand(HttpRequest cmd) {
+			cmd.AsObservable ().Subscribe (response => cmd.OnResponse?.Invoke (response));
 		}
 			
 		public string Endpoint {

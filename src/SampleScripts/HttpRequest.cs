@@ -23,6 +23,13 @@ namespace Assets.Target.App.Game.Systems.Net
 		private HttpClient mHttpClient;
 		protected JsonData mParams = new JsonData();
 
+		public HttpRequest () : this (HttpClient.singleton, null) {
+		}
+
+		public Action<HttpResponse> OnResponse {
+			get; set;
+		}
+
 		internal HttpRequest (HttpClient httpClient, string name) {
 			mHttpClient = httpClient;
 			Name = name;

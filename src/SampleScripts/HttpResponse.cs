@@ -18,6 +18,14 @@ namespace Assets.Target.App.Game.Systems.Net
 			get; internal set;
 		}
 
+		public bool IsHttpError {
+			get { return State == StateType.Error; }
+		}
+
+		public string ErrorMessage {
+			get { return IsHttpError ? "The server could not be reached." : null; }
+		}
+
 		public JSONObject Data {
 			get; internal set;
 		}

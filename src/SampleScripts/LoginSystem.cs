@@ -6,7 +6,6 @@ using SC.Sync;
 using SC.App;
 using SC.Basic.Logging;
 using SC.Basic.Json;
-using SC.Basic.Http;
 using SC.UnityExtention;
 using Assets.Target.App.Game.Systems.Device;
 using Assets.Target.App.Game.Systems.Net;
@@ -95,10 +94,11 @@ namespace Assets.Target.App.Game.Systems.Login
 		}
 
 		private void onBlockWithForceUpgrade(string url) {
-			
+			CreateView<AlertWindow> ().ShowAlert (string.Format ("A new version is required to play. Please upgrade: {0}", url), null);
 		}
 
 		private void onSuggestUpgrade(string url) {
+			CreateView<AlertWindow> ().ShowAlert (string.Format ("A new version is available: {0}", url), null);
 		}
 
 		private string handleForceUpgrade(JSONObject data) {
@@ -192,7 +192,7 @@ namespace Assets.Target.App.Game.Systems.Login
 			return m;
 		}
 
-		private static UserSession.UserRole handleUserRole(JSONObject data) {
+		internal static UserSession.UserRole handleUserRole(JSONObject data) {
 			UserSession.UserRole r = new UserSession.UserRole ();
 
 			JSONObject idObj = data ["id"];

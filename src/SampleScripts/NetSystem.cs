@@ -2,7 +2,6 @@ using UnityEngine;
 using SC.App;
 using Assets.Target.App.Game.Systems.Net;
 using SC.Sync;
-using SC.Timekeeping;
 using Assets.Target.App.Game.Systems.Device;
 
 namespace Assets.Target.App.Game.Systems.Net

@@ -2,7 +2,8 @@ using UnityEngine;
 using SC.Basic.Json;
 using Target.App.Game.SCGenerated;
 using Target.App.Game.Views;
-using Assets.Target.App.Game.Controllors;
+using Assets.Target.App.Game.Systems.Login;
+using Assets.Target.App.Game.Systems.Net;
 
 namespace UT_Modules {
 	[SC.App.Window(typeof(UT_Windows.UnpackBoxWindow), true)]
@@ -11,11 +12,11 @@ namespace UT_Modules {
 		}
 
 		public void RequestUnpackBox(System.Action<HitData, AddData> onResponse) {
-			HttpRequestUnpackBox (SC.Network.Http.HttpClient.singleton.Session.UserId, onResponse);
+			HttpRequestUnpackBox (HttpClient.singleton.Session.UserID, onResponse);
 		}
 
 		public static void HttpRequestUnpackBox(long uid, System.Action<HitData, AddData> onResponse) {
-			SC.Network.Http.HttpCommand cmd = new SC.Network.Http.HttpCommand ();
+			HttpRequest cmd = new HttpRequest ();
 			cmd.Name = "l";
 			cmd.Params ["uid"] = uid;
 			cmd.OnResponse = (response) => {
@@ -50,7 +51,7 @@ namespace UT_Modules {
 				float cost;
 				if(costObj != null) {
 					cost = costObj.ValueAsFloat();
-					SC.Network.Http.HttpClient.singleton.Session.Score -= Mathf.Abs (cost);
+					HttpClient.singleton.Session.Score -= Mathf.Abs (cost);
 				}
 
 				HitData hitData = new HitData ();
@@ -76,7 +77,7 @@ namespace UT_Modules {
 						addData.type = UT_Data.DItem.String2ItemType (typeObj.ValueAsString());		
 
 						if(addData.type == UT_Data.DItem.ItemType.role) {
-							addData.userRole = LoginController.HandleUserRole(valueObj);
+							addData.userRole = LoginSystem.handleUserRole(valueObj);
 							addData.count = 0f;
 						}
 						else {
@@ -93,7 +94,7 @@ namespace UT_Modules {
 				return;
 			};
 
-			SC.Network.Http.HttpClient.singleton.SendCommand (cmd);
+			HttpClient.singleton.SendCommand (cmd);
 		}
 
 		static void OnHttpFail(string alertTxt) {
@@ -110,7 +111,7 @@ namespace UT_Modules {
 		public class AddData {			
 			public UT_Data.DItem.ItemType type;
 			public float count;
-			public SC.Network.Http.HttpSession.UserRole userRole;
+			public Assets.Target.App.Game.Systems.Session.UserSession.UserRole userRole;
 		}
 	}
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using SC.Network.Http;
+using Assets.Target.App.Game.Systems.Net;
 using SFSLitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -47,7 +47,7 @@ namespace Target.App.Game.Views
                 return;
 			}
 
-			ChangeName(HttpClient.singleton.Session.UserId, nickname);
+			ChangeName(HttpClient.singleton.Session.UserID, nickname);
 			SetInteractable(false);
 		}
 
@@ -67,7 +67,7 @@ namespace Target.App.Game.Views
         
 		public void ChangeName(long uid, string nickname)
 		{
-			var cmd = new HttpCommand {Name = "mn"};
+			var cmd = new HttpRequest {Name = "mn"};
 			cmd.Params["uid"] = uid;
             cmd.Params["nickname"] = nickname;
 			cmd.OnResponse = OnResponse;
@@ -115,7 +115,7 @@ namespace Target.App.Game.Views
 				if (null != value && value.IsString)
 				{
 					HttpClient.singleton.Session.Nickname = value.ValueAsString();
-					var window = SC.App.Module.FindModule<global::UT_Modules.GameLobbyModule>();
+					var window = SC.App.Module.FindModule<Assets.Target.App.Game.Systems.GameLobby.GameLobbySystem>();
 					if (null != window)
 					{
 						window.targetWindow.RefreshUI();

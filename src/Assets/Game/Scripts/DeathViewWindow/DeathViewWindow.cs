@@ -1,9 +1,6 @@
-using Assets.Target.Common.Controllers.Joystick;
 using chameleon.sync.controllers.game.actors.role;
-using chameleon.sync.models.battles;
 using SC.UnityExtention;
 using SFSLitJson;
-using SmartFoxClientAPI.Play;
 using System;
 using UniRx;
 using UnityEngine;

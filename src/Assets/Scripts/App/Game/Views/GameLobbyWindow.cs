@@ -1,35 +1,9 @@
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.UI;
 using Assets.Target.App.Game.Systems.Battle;
-using Assets.Target.App.Game.Systems.Dlc;
-using Assets.Target.App.Game.Systems.Http;
-using chameleon.sync.entitys.game_room;
-using chameleon.sync.entitys.info;
-using chameleon.sync.entitys.protocol;
-using chameleon.sync.entitys.setting_game;
-using chameleon.sync.entitys.setting_global;
-using chameleon.sync.entitys.setting_map;
-using chameleon.sync.entitys.stat;
-using SC.Common.Language;
-using SC.Component;
-using SC.Basic.EventBus;
-using SC.Basic.EventBus.Core;
 using SC.Basic.FixNum;
-using SC.Basic.FSM;
-using SC.Basic.PublicClass;
-using SC.Entrance.Systems.Sfs2x;
-using SC.Game.Network.Adapters;
-using SC.SecondPart.Modules.Report;
 using SC.UnityExtention;
-using SC.Unity.Update;
-using SC.Game.Manager;
-using SC.Model.Manager;
-using SC.Report;
-using SmartFoxClientApi.Util;
-using SC.Service.I2Localization;
 using SC.View;
-using SC.Net;
 
 namespace Target.App.Game.Views
 {

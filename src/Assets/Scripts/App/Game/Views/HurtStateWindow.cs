@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using chameleon.sync.controllers.game.actors.role;
-using SC.Unity.Update;
-using SC.Model;
 using SC.UnityExtention;
 using Assets.Target.App.Game.Modules;
 using SC.View;

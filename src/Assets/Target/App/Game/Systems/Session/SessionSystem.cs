@@ -1,5 +1,4 @@
 using SC.App;
-using SC.Scene;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,7 +12,7 @@ namespace Assets.Target.App.Game.Systems.Session
         {
         }
     }
-    class UserSession
+    public class UserSession
     {
         public class UserMap
         {

@@ -1,12 +1,7 @@
+using System.Collections.Generic;
 using UnityEngine;
 using SC.View;
-using SC.Basic.Math;
-using SC.Basic.Tween;
 using SC.UnityExtention;
-using SC.Asset.GameExtention;
-using Assets.Target.App.Game.DataProxys;
-using Target.App.Game.DataProxys;
-using ArraySolo = SC.UnityExtention.ArraySolo;
 using BundleResource = SC.Basic.BundleResource;
 
 namespace Target.App.Game.Views
@@ -33,6 +28,30 @@ namespace Target.App.Game.Views
             _touch = Root.transform.Find( "touch" )?.gameObject;
             _base = Root.transform.Find( "base" )?.gameObject;
             _halo = Root.transform.Find( "halo" )?.gameObject;
+        }
+
+        private static readonly List<Joystick> sOpened = new List<Joystick>();
+
+        protected override void OnLoaded()
+        {
+            base.OnLoaded();
+            sOpened.Add(this);
+        }
+
+        protected override void OnUnloaded()
+        {
+            base.OnUnloaded();
+            sOpened.Remove(this);
+        }
+
+        public static void CloseAll()
+        {
+            sOpened.ForEach(joystick => joystick.Hide());
+        }
+
+        public static void OpenAll()
+        {
+            sOpened.ForEach(joystick => joystick.Show());
         }
     }
 }

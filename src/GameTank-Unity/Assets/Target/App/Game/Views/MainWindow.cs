@@ -1,12 +1,6 @@
 using UnityEngine;
 using SC.View;
-using SC.Basic.Math;
-using SC.Basic.Tween;
 using SC.UnityExtention;
-using SC.Asset.GameExtention;
-using Assets.Target.App.Game.DataProxys;
-using Target.App.Game.DataProxys;
-using ArraySolo = SC.UnityExtention.ArraySolo;
 using BundleResource = SC.Basic.BundleResource;
 
 namespace Target.App.Game.Views

@@ -1,18 +1,12 @@
 using System;
 using UnityEngine;
 using SC.View;
-using SC.Basic.Math;
-using SC.Basic.Tween;
 using SC.UnityExtention;
-using SC.Asset.GameExtention;
-using Assets.Target.App.Game.DataProxys;
-using Target.App.Game.DataProxys;
-using ArraySolo = SC.UnityExtention.ArraySolo;
 using BundleResource = SC.Basic.BundleResource;
 using UnityEngine.UI;
 using SC;
 using SC.Basic.Trackers;
-using Assets.Target.App.Game.Modules;
+using Assets.Target.App.Game.Systems.Battle;
 
 namespace Target.App.Game.Views
 {
@@ -80,7 +74,7 @@ namespace Target.App.Game.Views
                     .AppendSegment("quitMatch")
                 .Send();
             //取消匹配
-            BattleControllerModule bcm = SC.App.Module.FindModule<BattleControllerModule>();
+            BattleControllerSystem bcm = SC.App.Module.FindModule<BattleControllerSystem>();
             if(bcm != null)
                 bcm.QuitBattle(false);
             

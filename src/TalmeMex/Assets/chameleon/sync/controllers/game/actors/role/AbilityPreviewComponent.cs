@@ -1,6 +1,5 @@
 using Assets.Target.App.Game.Battle.Actors.Component;
 using Assets.Target.Common.Controllers;
-using DanDebug;
 using SC.App;
 using SC.Basic;
 using SC.Basic.FixNum;

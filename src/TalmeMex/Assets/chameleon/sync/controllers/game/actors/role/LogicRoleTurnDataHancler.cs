@@ -1,15 +1,12 @@
 using SC.Sync.Controllers;
 using SC.App;
 using SC.Sync.Data;
-using DataBridge;
 using UnityEngine;
 using Assets.Target.Common.Controllers;
 using Assets.Target.App.Game.Battle.Actors.Component;
 using System.Collections.Generic;
 using SC.Basic.FixNum;
 using UniRx;
-using UniRx.Triggers;
-using Debug = DanDebug.Debugger;
 using SC.Sync.Plugins.Navmap;
 using SC.AbilitySystem.States;
 using UT_Modules;

@@ -1,24 +1,17 @@
 using SC.App;
-using SC.AbilitySystem.Components;
 using SC.AbilitySystem.Configs;
 using SC.AbilitySystem.Properties;
 using SC.AbilitySystem.States;
 using SC.Basic;
 using SC.Basic.BundleResource;
-using SC.Basic.EventSystem;
 using SC.Basic.FixNum;
-using SC.PerformanceSystem;
 using SC.Sync.Controllers;
 using SC.Sync.Controllers.Logic;
 using SC.Sync.Data;
 using UnityEngine;
 using SC.Sync.Plugins.Navmap;
 using Assets.Target.App.Game.Battle.Actors.Component;
-using SC.AbilitySystem.Main.Core;
 using Assets.Target.App.Game.Battle;
-using AssetUni;
-using UnityAsset.Scripts.Plugins.Tools;
-using DataBridge;
 namespace chameleon.sync.controllers.game.actors.role
 {
     /// <summary>

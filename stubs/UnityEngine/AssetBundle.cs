@@ -1,0 +1,52 @@
+// Stand-in for Unity's AssetBundle: a bundle file here is a plain view file, one node a line:
+// "path/of/child" or "path/of/child : Component Component". Its asset is a GameObject tree of those nodes.
+using System;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class AssetBundle : Object
+    {
+        private string[] mLines;
+
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!File.Exists(path))
+            {
+                return null;
+            }
+            return new AssetBundle { mLines = File.ReadAllLines(path), name = Path.GetFileName(path) };
+        }
+
+        public T LoadAsset<T>(string assetName) where T : Object
+        {
+            var root = new GameObject(assetName);
+            GameObject.SetRoot(root, false);
+            foreach (var line in mLines.Where(l => l.Trim().Length > 0))
+            {
+                var parts = line.Split(" : ");
+                var node = root.transform;
+                foreach (var segment in parts[0].Trim().Split('/'))
+                {
+                    var child = node.Find(segment);
+                    if (child == null)
+                    {
+                        child = new GameObject(segment).transform;
+                        child.SetParent(node, false);
+                    }
+                    node = child;
+                }
+                if (parts.Length > 1)
+                {
+                    foreach (var componentName in parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        var type = typeof(AssetBundle).Assembly.GetTypes().First(t => t.Name == componentName && typeof(Component).IsAssignableFrom(t));
+                        node.gameObject.AddComponent(type);
+                    }
+                }
+            }
+            return root as T;
+        }
+    }
+}

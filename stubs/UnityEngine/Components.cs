@@ -1,0 +1,169 @@
+// Stand-in for the Unity engine's render-side components (Renderer, Material, ParticleSystem, Animation,
+// Animator, TrailRenderer, AudioSource): they only hold the values the game sets. Nothing is drawn or played.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+        private readonly Dictionary<string, Color> mColors = new Dictionary<string, Color>();
+
+        public Color color { get; set; }
+
+        public void SetColor(string name, Color value)
+        {
+            mColors[name] = value;
+        }
+
+        public Color GetColor(string name)
+        {
+            return mColors.TryGetValue(name, out var value) ? value : default(Color);
+        }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public Material[] materials { get; set; } = { new Material() };
+        public Material material { get { return materials[0]; } }
+
+        internal override Component CloneComponent()
+        {
+            var copy = (Renderer)base.CloneComponent();
+            copy.materials = new[] { new Material() };
+            return copy;
+        }
+    }
+
+    public class TrailRenderer : Renderer
+    {
+        public Color startColor { get; set; }
+        public Color endColor { get; set; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        private Color mStartColor;
+
+        public bool isPlaying { get; private set; }
+
+        public MainModule main { get { return new MainModule(this); } }
+
+        public void Play()
+        {
+            isPlaying = true;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+
+        public struct MainModule
+        {
+            private readonly ParticleSystem mSystem;
+
+            internal MainModule(ParticleSystem system)
+            {
+                mSystem = system;
+            }
+
+            public Color startColor
+            {
+                get { return mSystem.mStartColor; }
+                set { mSystem.mStartColor = value; }
+            }
+        }
+    }
+
+    public class Animation : Behaviour
+    {
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = true;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
+
+        // A blank placeholder model has no animation states.
+        public int CurrentState { get; private set; }
+
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                int hash = 17;
+                foreach (char c in name)
+                {
+                    hash = hash * 31 + c;
+                }
+                return hash;
+            }
+        }
+
+        public bool HasState(int layerIndex, int stateID)
+        {
+            return false;
+        }
+
+        public void Play(int stateNameHash)
+        {
+            CurrentState = stateNameHash;
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            mParameters[name] = value;
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            mParameters[name] = value;
+        }
+
+        public bool GetBool(string name)
+        {
+            return mParameters.TryGetValue(name, out var value) && (bool)value;
+        }
+
+        public float GetFloat(string name)
+        {
+            return mParameters.TryGetValue(name, out var value) ? (float)value : 0f;
+        }
+
+        internal override Component CloneComponent()
+        {
+            return new Animator();
+        }
+    }
+
+    public class AudioClip : Object
+    {
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            isPlaying = clip != null;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+    }
+}
