@@ -21,7 +21,7 @@ namespace SC.Basic.Logging
 
 		public static void LogError(Exception e)
 		{
-			write("ERROR", "{0}", e);
+			write("ERROR", "{0}", new object[] { e });
 		}
 
 		private static void write(string level, string format, object[] args)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Target.App.Game.Systems.Battle;
+using Assets.Target.App.Game.Systems.Session;
 using SC.Basic.FixNum;
 using SC.UnityExtention;
 using SC.View;
@@ -222,6 +223,11 @@ namespace Target.App.Game.Views
         {
             var controller = OwnerSystem.Manager.Acquire<BattleControllerSystem>();
             controller.Match();
+        }
+
+        public void RefreshUI()
+        {
+            _txt_name.GetComponent<Text>().text = OwnerSystem.Manager.Acquire<SessionSystem>().User.Nickname;
         }
 
         protected override void OnUnloaded()
