@@ -24,6 +24,7 @@ namespace Assets.Target.App.Game.Systems.Battle
 		}	
 
 		public void Match() {
+			MatchWindow.Instance.Show ();
 			MatchWindow.Instance.SetUserCount (0, BattleRoomAgent.ROOM_SIZE);
 			mRoomAgent.NetworkClientStateChanged = (oldState, newState) => {
 				if (newState == NetworkClientState.Connected) {

@@ -91,7 +91,8 @@ namespace Sfs2X
                 BattleServer.Instance.Ping(this);
                 Post(SFSEvent.PING_PONG, "lagValue", (int)ping.ElapsedMilliseconds);
             }
-            while (mEvents.Count > 0)
+            // What the server answers meanwhile arrives with the next call, as over a network.
+            for (int pending = mEvents.Count; pending > 0; pending--)
             {
                 var evt = mEvents.Dequeue();
                 if (mListeners.TryGetValue(evt.Type, out var list))

@@ -63,16 +63,23 @@ namespace SC.View
 		{
 		}
 
+		// Show and Hide change a visible window only when it is hidden, and the other way round.
 		public void Show()
 		{
-			Root.SetActive(true);
-			OnShow();
+			if (!Root.activeSelf)
+			{
+				Root.SetActive(true);
+				OnShow();
+			}
 		}
 
 		public void Hide()
 		{
-			Root.SetActive(false);
-			OnHide();
+			if (Root.activeSelf)
+			{
+				Root.SetActive(false);
+				OnHide();
+			}
 		}
 
 		public void Close()

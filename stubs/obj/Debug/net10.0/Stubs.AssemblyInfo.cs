@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Stubs")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+cf72b06284cae0e3487fc00690212ba8a7d1f141")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+6c395046478bee8b580f669f851e3aab04e4b0b1")]
 [assembly: System.Reflection.AssemblyProductAttribute("Stubs")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Stubs")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
