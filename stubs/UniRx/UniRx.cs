@@ -104,6 +104,7 @@ namespace UniRx
             {
                 if (sInstance == null)
                 {
+                    UpdateStreams.Clear();
                     sInstance = new GameObject("MainThreadDispatcher").AddComponent<MainThreadDispatcher>();
                 }
                 return sInstance;

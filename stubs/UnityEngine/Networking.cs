@@ -16,6 +16,7 @@ namespace UnityEngine.Networking
         private string mUrl;
         private Task mTask;
 
+        public string url { get { return mUrl; } }
         public int timeout { get; set; }
         public bool isDone { get { return mTask != null && mTask.IsCompleted; } }
         public bool isNetworkError { get; private set; }

@@ -169,6 +169,11 @@ namespace UnityEngine
             results.AddRange(transform.GetComponentsInChildren<T>());
         }
 
+        internal void RemoveComponent(Component component)
+        {
+            mComponents.Remove(component);
+        }
+
         internal IEnumerable<Component> Components
         {
             get { return mComponents; }
@@ -251,6 +256,11 @@ namespace UnityEngine
             {
                 collect(child, found);
             }
+        }
+
+        internal override void OnDestroyed()
+        {
+            gameObject?.RemoveComponent(this);
         }
 
         // Copies the component's values for Instantiate.

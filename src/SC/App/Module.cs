@@ -16,7 +16,7 @@ namespace SC.App
 
 		public static T FindModule<T>()
 		{
-			return sModules.OfType<T>().FirstOrDefault();
+			return sModules.OfType<T>().LastOrDefault();
 		}
 
 		protected void Unload()

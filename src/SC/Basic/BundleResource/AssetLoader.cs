@@ -33,12 +33,12 @@ namespace SC.Basic.BundleResource
 
 		public static GameObject effects
 		{
-			get { return sEffects ?? (sEffects = new GameObject("effects")); }
+			get { return sEffects != null ? sEffects : sEffects = new GameObject("effects"); }
 		}
 
 		public static GameObject roles
 		{
-			get { return sRoles ?? (sRoles = new GameObject("roles")); }
+			get { return sRoles != null ? sRoles : sRoles = new GameObject("roles"); }
 		}
 
 		public static T Create<T>(ManifestType type, string bundleName, string name, GameObject parent, bool p4, int p5, float p6) where T : Agent, new()
