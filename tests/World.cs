@@ -85,9 +85,9 @@ public static class World
     public static void NewScene()
     {
         GameObject.SceneRoots().ForEach(UnityEngine.Object.Destroy);
-        typeof(Assets.Target.App.Game.Controllors.AssetBundlePreloader)
-            .GetField("sSingleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-            .SetValue(null, null);
+        var statics = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        typeof(Assets.Target.App.Game.Controllors.AssetBundlePreloader).GetField("sSingleton", statics).SetValue(null, null);
+        typeof(Target.App.Game.Views.MatchWindow).GetField("m_instance", statics).SetValue(null, null);
     }
 
     public static GameMain StartInLobby()
