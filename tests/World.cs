@@ -73,9 +73,11 @@ public static class World
     }
 
     // Starts the game as Unity does: the start object on a GameObject, then the frame loop.
+    // Each game starts on a device of its own, so the server makes it a new user.
     public static GameMain StartGame()
     {
         NewScene();
+        Environment.SetEnvironmentVariable("DEVICE_ID", Guid.NewGuid().ToString());
         var main = new GameObject("Main").AddComponent<GameMain>();
         Frames(1);
         return main;
