@@ -18,7 +18,20 @@ namespace Sfs2X.Server
         private readonly List<SmartFox> mClients = new List<SmartFox>();
         private readonly Dictionary<SmartFox, Room> mRoomOf = new Dictionary<SmartFox, Room>();
         private readonly List<Room> mRooms = new List<Room>();
+        private readonly Dictionary<Room, Battle> mBattles = new Dictionary<Room, Battle>();
         private int mNextUserId = 1;
+
+        // A room's battle: it starts once every user in the room has sent c2c_BattleLoaded, then a turn
+        // carrying the inputs the server holds goes to the room every logic frame.
+        private class Battle
+        {
+            public readonly HashSet<User> Loaded = new HashSet<User>();
+            public readonly Dictionary<User, ISFSObject> Inputs = new Dictionary<User, ISFSObject>();
+            public readonly System.Diagnostics.Stopwatch Clock = new System.Diagnostics.Stopwatch();
+            public int Frame;
+        }
+
+        public const int LOGIC_FRAMES_PER_SECOND = 15;
 
         public static BattleServer Instance { get; private set; } = new BattleServer();
 
@@ -34,9 +47,6 @@ namespace Sfs2X.Server
 
         // Every extension request the server took: (user, command, parameters).
         public List<Tuple<User, string, ISFSObject>> Received { get; } = new List<Tuple<User, string, ISFSObject>>();
-
-        // Called with (room, command, parameters) for each extension request from a user in a room.
-        public Action<Room, string, ISFSObject> ExtensionHandler { get; set; }
 
         public Room RoomOf(User user)
         {
@@ -100,9 +110,9 @@ namespace Sfs2X.Server
                     break;
                 case ExtensionRequest ext:
                     Received.Add(Tuple.Create(client.MySelf, ext.Command, ext.Parameters));
-                    if (mRoomOf.TryGetValue(client, out var extRoom))
+                    if (mRoomOf.TryGetValue(client, out var extRoom) && ext.Command == "c2c_BattleLoaded")
                     {
-                        ExtensionHandler?.Invoke(extRoom, ext.Command, ext.Parameters);
+                        battleOf(extRoom).Loaded.Add(client.MySelf);
                     }
                     break;
             }
@@ -151,6 +161,51 @@ namespace Sfs2X.Server
             room.UserList.Remove(client.MySelf);
             client.JoinedRooms.Remove(room);
             return room;
+        }
+
+        private Battle battleOf(Room room)
+        {
+            if (!mBattles.TryGetValue(room, out var battle))
+            {
+                mBattles[room] = battle = new Battle();
+            }
+            return battle;
+        }
+
+        public bool IsBattleStarted(Room room)
+        {
+            return mBattles.TryGetValue(room, out var battle) && battle.Clock.IsRunning;
+        }
+
+        // The input the server holds for a user: sent with every turn until it changes.
+        public void SetInput(User user, ISFSObject input)
+        {
+            battleOf(RoomOf(user)).Inputs[user] = input;
+        }
+
+        // Sends the turns that are due: {frame, inputs: {user id: input}}.
+        internal void Tick()
+        {
+            foreach (var pair in mBattles.ToList())
+            {
+                var battle = pair.Value;
+                if (!battle.Clock.IsRunning && pair.Key.UserCount > 0 && pair.Key.UserList.All(battle.Loaded.Contains))
+                {
+                    battle.Clock.Start();
+                }
+                while (battle.Clock.IsRunning && battle.Frame * 1000L / LOGIC_FRAMES_PER_SECOND <= battle.Clock.ElapsedMilliseconds)
+                {
+                    var inputs = new SFSObject();
+                    foreach (var input in battle.Inputs.Where(i => pair.Key.UserList.Contains(i.Key)))
+                    {
+                        inputs.PutSFSObject(input.Key.Id.ToString(), input.Value);
+                    }
+                    var turn = new SFSObject();
+                    turn.PutInt("frame", battle.Frame++);
+                    turn.PutSFSObject("inputs", inputs);
+                    SendExtensionResponse(pair.Key, "turn", turn);
+                }
+            }
         }
 
         private IEnumerable<SmartFox> clientsIn(Room room)

@@ -84,6 +84,7 @@ namespace Sfs2X
 
         public void ProcessEvents()
         {
+            BattleServer.Instance.Tick();
             if (mLagInterval > 0 && IsConnected && mLagClock.Elapsed.TotalSeconds >= mLagInterval)
             {
                 mLagClock.Restart();
@@ -210,6 +211,7 @@ namespace Sfs2X.Entities.Data
     public interface ISFSObject
     {
         string GetDump();
+        string[] GetKeys();
         bool ContainsKey(string key);
         string GetUtfString(string key);
         int GetInt(string key);
@@ -230,6 +232,11 @@ namespace Sfs2X.Entities.Data
         public static SFSObject NewInstance()
         {
             return new SFSObject();
+        }
+
+        public string[] GetKeys()
+        {
+            return mData.Keys.ToArray();
         }
 
         public bool ContainsKey(string key)

@@ -36,6 +36,14 @@ namespace Assets.Target.App.Game.Systems.Net
                 return 0;
             }
         }
+        public List<User> RoomUsers
+        {
+            get { return IsInRoom ? mSmartFoxClient.JoinedRooms[0].UserList : new List<User>(); }
+        }
+        public User MySelf
+        {
+            get { return mSmartFoxClient?.MySelf; }
+        }
         public delegate void RoomStateChangedHandler(RoomState oldState, RoomState newState);
         public RoomStateChangedHandler RoomStateChanged
         {
