@@ -208,11 +208,12 @@ public class MatchTests
         BattleRoomAgent.singleton.Statistic.UpdateDelay(20);
         BattleRoomAgent.singleton.Statistic.UpdateDelay(40);
 
-        RequestHelper.LoadedBattle(7);
         RequestHelper.ReportBattle(7, 3f, 1f);
+        World.Frames(1);
 
         var received = BattleServer.Instance.Received.Select(r => r.Item3.GetSFSObject("data")).ToList();
-        Assert.Equal(7, received[0].GetInt("playerid"));
+        Assert.Equal(BattleRoomAgent.singleton.MySelf.Id, received[0].GetInt("playerid"));
+        Assert.True(BattleServer.Instance.IsBattleStarted(BattleServer.Instance.RoomOf(BattleRoomAgent.singleton.MySelf)));
         Assert.Equal(new[] { 20, 40, 30 }, new[] { "netmin", "netmax", "netavg" }.Select(received[1].GetInt));
         Assert.Equal(3f, received[1].GetFloat("owner"));
     }
