@@ -19,6 +19,7 @@ namespace Assets.Target.App.Game.Systems.Battle
 {
 	class BattleControllerSystem : BaseSystem
 	{
+		const int LOGIC_FRAMES_PER_SECOND = 15;
 		BattleRoomAgent mRoomAgent;
 		SyncLogicContext mContext;
 		List<RenderRole> mRenderRoles = new List<RenderRole> ();
@@ -84,7 +85,7 @@ namespace Assets.Target.App.Game.Systems.Battle
 		private void startBattle() {
 			new PaintManagerModule ();
 			Map.Instance = Map.Load (Map.DEFAULT_MAP);
-			mContext = new SyncLogicContext (Fix.Ratio (1, Sfs2X.Server.BattleServer.LOGIC_FRAMES_PER_SECOND));
+			mContext = new SyncLogicContext (Fix.Ratio (1, LOGIC_FRAMES_PER_SECOND));
 			var users = mRoomAgent.RoomUsers;
 			for (int seat = 0; seat < users.Count; seat++) {
 				var flags = users [seat] == mRoomAgent.MySelf ? PlayerSession.Flag.Self : PlayerSession.Flag.None;

@@ -27,7 +27,6 @@ namespace GameServerStandIn
         public Version MinVersion { get; set; } = new Version(0, 0);
         public Version LatestVersion { get; set; } = new Version(0, 0);
         public string UpgradeUrl { get; set; } = "https://game.example/download";
-        public List<string> Requests { get; } = new List<string>();
 
         public void Start(int port)
         {
@@ -75,7 +74,6 @@ namespace GameServerStandIn
             status = 200;
             var command = (JsonNode.Parse(cs ?? "[]") as JsonArray)?.FirstOrDefault() as JsonObject;
             var cmd = command?["cmd"]?.ToString();
-            Requests.Add(cmd);
             switch (cmd)
             {
                 case "ul":

@@ -18,11 +18,6 @@ namespace SFSLitJson
 
         public JsonData this[string prop_name]
         {
-            get
-            {
-                var value = (mNode as JsonObject)?[prop_name];
-                return value == null ? null : new JsonData(value);
-            }
             set
             {
                 if (!(mNode is JsonObject))
@@ -47,11 +42,6 @@ namespace SFSLitJson
         public string ToJson()
         {
             return mNode == null ? "{}" : mNode.ToJsonString();
-        }
-
-        public override string ToString()
-        {
-            return mNode is JsonValue value ? value.ToString() : ToJson();
         }
 
         public static implicit operator JsonData(string data)

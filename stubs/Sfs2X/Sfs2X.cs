@@ -229,11 +229,6 @@ namespace Sfs2X.Entities.Data
     {
         private readonly Dictionary<string, object> mData = new Dictionary<string, object>();
 
-        public static SFSObject NewInstance()
-        {
-            return new SFSObject();
-        }
-
         public string[] GetKeys()
         {
             return mData.Keys.ToArray();
@@ -368,7 +363,6 @@ namespace Sfs2X.Util
         public static readonly string KICK = "kick";
         public static readonly string BAN = "ban";
         public static readonly string MANUAL = "manual";
-        public static readonly string UNKNOWN = "unknown";
     }
 
     public class ConfigData
@@ -379,6 +373,5 @@ namespace Sfs2X.Util
         public int UdpPort { get; set; }
         public bool Debug { get; set; }
         public bool TcpNoDelay { get; set; }
-        public string Zone { get; set; }
     }
 }

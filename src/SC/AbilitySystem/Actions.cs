@@ -193,67 +193,49 @@ namespace SC.AbilitySystem.Actions.InstantActions.RenderActions
 	using Assets.Target.App.Game.Battle.Configs;
 
 	// The render actions record on their unit what its display must play or stop.
-	public class ApplyEffectAction : AbilityAction
+	public abstract class RenderCommandAction : AbilityAction
 	{
-		private readonly string mEffectName;
+		private readonly RenderCommand.Kind mKind;
+		private readonly string mName;
 
-		public ApplyEffectAction(string effectName)
+		protected RenderCommandAction(RenderCommand.Kind kind, string name)
 		{
-			mEffectName = effectName;
+			mKind = kind;
+			mName = name;
 		}
 
 		internal override bool Run(AbilitySystemComponent runner)
 		{
-			Target.Unit.AbilitySystem.RenderCommands.Add(new RenderCommand(RenderCommand.Kind.PlayEffect, mEffectName));
+			Target.Unit.AbilitySystem.RenderCommands.Add(new RenderCommand(mKind, mName));
 			return true;
 		}
 	}
 
-	public class ClearEffectAction : AbilityAction
+	public class ApplyEffectAction : RenderCommandAction
 	{
-		private readonly string mEffectName;
-
-		public ClearEffectAction(string effectName)
+		public ApplyEffectAction(string effectName) : base(RenderCommand.Kind.PlayEffect, effectName)
 		{
-			mEffectName = effectName;
-		}
-
-		internal override bool Run(AbilitySystemComponent runner)
-		{
-			Target.Unit.AbilitySystem.RenderCommands.Add(new RenderCommand(RenderCommand.Kind.StopEffect, mEffectName));
-			return true;
 		}
 	}
 
-	public class PlaySoundAction : AbilityAction
+	public class ClearEffectAction : RenderCommandAction
 	{
-		private readonly string mAudioName;
-
-		public PlaySoundAction(string audioName)
+		public ClearEffectAction(string effectName) : base(RenderCommand.Kind.StopEffect, effectName)
 		{
-			mAudioName = audioName;
-		}
-
-		internal override bool Run(AbilitySystemComponent runner)
-		{
-			Target.Unit.AbilitySystem.RenderCommands.Add(new RenderCommand(RenderCommand.Kind.PlaySound, mAudioName));
-			return true;
 		}
 	}
 
-	public class ClearSoundAction : AbilityAction
+	public class PlaySoundAction : RenderCommandAction
 	{
-		private readonly string mAudioName;
-
-		public ClearSoundAction(string audioName)
+		public PlaySoundAction(string audioName) : base(RenderCommand.Kind.PlaySound, audioName)
 		{
-			mAudioName = audioName;
 		}
+	}
 
-		internal override bool Run(AbilitySystemComponent runner)
+	public class ClearSoundAction : RenderCommandAction
+	{
+		public ClearSoundAction(string audioName) : base(RenderCommand.Kind.StopSound, audioName)
 		{
-			Target.Unit.AbilitySystem.RenderCommands.Add(new RenderCommand(RenderCommand.Kind.StopSound, mAudioName));
-			return true;
 		}
 	}
 

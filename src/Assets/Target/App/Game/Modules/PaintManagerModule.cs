@@ -32,10 +32,5 @@ namespace Assets.Target.App.Game.Modules
 			}
 			return schema;
 		}
-
-		public void Release()
-		{
-			Unload();
-		}
 	}
 }

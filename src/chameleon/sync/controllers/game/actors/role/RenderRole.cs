@@ -78,16 +78,6 @@ namespace chameleon.sync.controllers.game.actors.role
 			}
 		}
 
-		public void Release()
-		{
-			foreach (var display in mProjectiles.Values)
-			{
-				display.Relese();
-			}
-			mProjectiles.Clear();
-			Display.Relese();
-		}
-
 		private static Vector3 toWorld(FixVec2 position)
 		{
 			return new Vector3((float)position.X, 0f, (float)position.Y);

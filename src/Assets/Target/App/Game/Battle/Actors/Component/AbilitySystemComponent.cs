@@ -99,7 +99,7 @@ namespace Assets.Target.App.Game.Battle.Actors.Component
 
 		private Fix level(BattleHeroConfigDefault.ValueNames name)
 		{
-			return mConfig.GetNamedValue(name.ToString(), 1);
+			return mConfig.GetNamedValueByLevel(name.ToString(), 1);
 		}
 
 		// The ability a trigger casts now: its override, else the hero's own.

@@ -92,11 +92,6 @@ namespace Assets.Target.App.Game.Battle.Configs.Defines.Heros
 			return this;
 		}
 
-		public Fix GetNamedValue(string name, int level)
-		{
-			return GetNamedValueByLevel(name, level);
-		}
-
 		public AbilityCfg GetAbilityConfig(string name)
 		{
 			return mAbilities.TryGetValue(name, out var ability) ? ability : null;
@@ -151,7 +146,7 @@ namespace Assets.Target.App.Game.Battle.Configs.Defines.Heros
 			return mNamedValues.TryGetValue(name, out var namedValue) ? namedValue.Content.Values : new float[0];
 		}
 
-		protected Fix GetNamedValueByLevel(string name, int level)
+		protected internal Fix GetNamedValueByLevel(string name, int level)
 		{
 			return mNamedValues.TryGetValue(name, out var namedValue) ? namedValue.Content.Get(level) : Fix.Zero;
 		}
