@@ -87,6 +87,19 @@ public class LoginTests
     }
 
     [Fact]
+    public void AnHttpErrorAnswersWithAnErrorResponse()
+    {
+        var main = World.StartGame();
+        HttpResponse response = null;
+
+        UniRx.ObservableExtensions.Subscribe(main.Systems.Acquire<NetSystem>().HTTP.Request("unknown").AsObservable(), r => response = r);
+
+        Assert.True(World.RunUntil(() => response != null));
+        Assert.True(response.IsHttpError);
+        Assert.Null(response.Data);
+    }
+
+    [Fact]
     public void JsonNumbersAndNumericStringsReadAlike()
     {
         var data = JSONObject.Create("{\"a\":\"12.5\",\"b\":12.5,\"c\":\"0\",\"d\":[1,2],\"e\":56}", -2, false, false);
