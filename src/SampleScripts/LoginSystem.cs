@@ -94,11 +94,17 @@ namespace Assets.Target.App.Game.Systems.Login
 		}
 
 		private void onBlockWithForceUpgrade(string url) {
-			CreateView<AlertWindow> ().ShowAlert (string.Format ("A new version is required to play. Please upgrade: {0}", url), null);
+			showAlert (string.Format ("A new version is required to play. Please upgrade: {0}", url));
 		}
 
 		private void onSuggestUpgrade(string url) {
-			CreateView<AlertWindow> ().ShowAlert (string.Format ("A new version is available: {0}", url), null);
+			showAlert (string.Format ("A new version is available: {0}", url));
+		}
+
+		private void showAlert(string text) {
+			AlertWindow alert = CreateView<AlertWindow> ();
+			alert.SetButtonText (AlertWindow.AlertButton.Positive, "OK");
+			alert.ShowAlert (text, null);
 		}
 
 		private string handleForceUpgrade(JSONObject data) {
