@@ -95,9 +95,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
 
-        // A blank placeholder model has no animation states.
-        public int CurrentState { get; private set; }
-
         public static int StringToHash(string name)
         {
             unchecked
@@ -111,6 +108,7 @@ namespace UnityEngine
             }
         }
 
+        // A blank placeholder model has no animation states to play.
         public bool HasState(int layerIndex, int stateID)
         {
             return false;
@@ -118,7 +116,6 @@ namespace UnityEngine
 
         public void Play(int stateNameHash)
         {
-            CurrentState = stateNameHash;
         }
 
         public void SetBool(string name, bool value)

@@ -73,11 +73,6 @@ namespace UnityEngine
         {
             return mInstanceId;
         }
-
-        public static implicit operator bool(Object obj)
-        {
-            return obj != null;
-        }
     }
 
     public enum PrimitiveType
@@ -95,10 +90,6 @@ namespace UnityEngine
         private static readonly List<GameObject> sRoots = new List<GameObject>();
         private readonly List<Component> mComponents = new List<Component>();
         private bool mActiveSelf = true;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -340,11 +331,6 @@ namespace UnityEngine
             PlayerLoop.Start(coroutine);
             return coroutine;
         }
-
-        public void StopCoroutine(Coroutine coroutine)
-        {
-            PlayerLoop.Stop(coroutine);
-        }
     }
 
     // Unity's frame loop: each Tick advances Time, calls Start once and Update every frame on the
@@ -366,11 +352,6 @@ namespace UnityEngine
             {
                 sCoroutines.Add(coroutine);
             }
-        }
-
-        internal static void Stop(Coroutine coroutine)
-        {
-            sCoroutines.Remove(coroutine);
         }
 
         public static void Tick(float deltaTime)

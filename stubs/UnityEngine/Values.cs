@@ -153,14 +153,12 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
-        public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)sClock.Elapsed.TotalSeconds; } }
 
         internal static void Advance(float delta)
         {
             deltaTime = delta;
             time += delta;
-            frameCount++;
         }
     }
 
