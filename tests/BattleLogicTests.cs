@@ -21,7 +21,6 @@ public class BattleLogicTests
     private readonly SyncLogicContext mContext = new SyncLogicContext(FRAME);
     private readonly LogicRole mBlue;
     private readonly LogicRole mRed;
-    private int mFrame;
 
     public BattleLogicTests()
     {
@@ -47,7 +46,7 @@ public class BattleLogicTests
     {
         for (int i = 0; i < count; i++)
         {
-            var turn = new SyncTurnData(mFrame++);
+            var turn = new SyncTurnData();
             turn.Inputs.Add(new InputData(1, blue));
             if (red != null)
             {

@@ -139,7 +139,7 @@ public class BattleRenderTests
 public class EffectPlayerTests
 {
     private readonly EffectPlayer mPlayer = new EffectPlayer();
-    private readonly GameObject mBody = new GameObject("body");
+    private readonly GameObject mBody;
 
     public EffectPlayerTests()
     {

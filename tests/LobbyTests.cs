@@ -56,8 +56,8 @@ public class ChangeNicknameTests
     [Fact]
     public void ServerCodesGiveTheirAlerts()
     {
-        World.Server.Answer("[{\"cmd\":\"ul\",\"deviceId\":\"other-device\"}]", "1.0.0", "other-device", out _);
-        var taken = World.Server.Answer("[{\"cmd\":\"ul\",\"deviceId\":\"other-device\"}]", "1.0.0", "other-device", out _)["nickname"].ToString();
+        World.Server.Answer("[{\"cmd\":\"ul\",\"deviceId\":\"other-device\"}]", "1.0.0", out _);
+        var taken = World.Server.Answer("[{\"cmd\":\"ul\",\"deviceId\":\"other-device\"}]", "1.0.0", out _)["nickname"].ToString();
 
         submit(taken);
         Assert.True(World.RunUntil(() => World.Window("alertwindow") != null));
@@ -131,7 +131,7 @@ public class UnpackBoxTests
         World.Click("alertwindow", "btn_positive");
 
         string cs = "[{\"cmd\":\"l\",\"uid\":" + user.UserID + "}]";
-        while (World.Server.Answer(cs, "1.0.0", "", out _)["code"] == null)
+        while (World.Server.Answer(cs, "1.0.0", out _)["code"] == null)
         {
         }
         unpack(user.UserID);

@@ -42,7 +42,7 @@ public class SmartFoxClientTests
         pump();
         mClient.joinRoom();
         pump();
-        return BattleServer.Instance.RoomOf(BattleServer.Instance.Received.Count >= 0 ? roomUser() : null);
+        return BattleServer.Instance.RoomOf(roomUser());
     }
 
     private User roomUser()
@@ -159,7 +159,6 @@ public class SmartFoxClientTests
         pump();
 
         Assert.Equal(1, mClient.Statistic.DelayStatistic.Count);
-        Assert.Equal(1, BattleServer.Instance.Pings);
     }
 }
 

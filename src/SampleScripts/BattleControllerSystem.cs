@@ -105,7 +105,7 @@ namespace Assets.Target.App.Game.Systems.Battle
 			if (cmd != "turn") {
 				return;
 			}
-			var turn = new SyncTurnData (data.GetInt ("frame"));
+			var turn = new SyncTurnData ();
 			var inputs = data.GetSFSObject ("inputs");
 			foreach (var id in inputs.GetKeys ()) {
 				var input = inputs.GetSFSObject (id);

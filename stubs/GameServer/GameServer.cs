@@ -26,18 +26,13 @@ namespace GameServerStandIn
         // The oldest client version allowed to play, and the newest one released.
         public Version MinVersion { get; set; } = new Version(0, 0);
         public Version LatestVersion { get; set; } = new Version(0, 0);
-        public string UpgradeUrl { get; set; } = "https://game.example/download";
+        public string UpgradeUrl { get; } = "https://game.example/download";
 
         public void Start(int port)
         {
             mListener.Prefixes.Add(string.Format("http://+:{0}/", port));
             mListener.Start();
             Task.Run(serve);
-        }
-
-        public void Stop()
-        {
-            mListener.Close();
         }
 
         private async Task serve()
@@ -58,7 +53,7 @@ namespace GameServerStandIn
                 JsonNode answer;
                 lock (mLock)
                 {
-                    answer = Answer(query["_cs"], query["_v"], query["_cv"], out status);
+                    answer = Answer(query["_cs"], query["_v"], out status);
                 }
                 var body = Encoding.UTF8.GetBytes(answer?.ToJsonString() ?? "{}");
                 context.Response.StatusCode = status;
@@ -69,7 +64,7 @@ namespace GameServerStandIn
         }
 
         // The answer to one request: `_cs` is a JSON array whose first object holds `cmd` and its parameters.
-        public JsonNode Answer(string cs, string version, string deviceId, out int status)
+        public JsonNode Answer(string cs, string version, out int status)
         {
             status = 200;
             var command = (JsonNode.Parse(cs ?? "[]") as JsonArray)?.FirstOrDefault() as JsonObject;
@@ -79,9 +74,9 @@ namespace GameServerStandIn
                 case "ul":
                     return login(command, version);
                 case "mn":
-                    return changeNickname(command);
+                    return forUser(command, user => changeNickname(command, user));
                 case "l":
-                    return unpackBox(command);
+                    return forUser(command, unpackBox);
                 default:
                     status = 404;
                     return new JsonObject { ["error"] = "unknown command" };
@@ -128,20 +123,17 @@ namespace GameServerStandIn
             };
         }
 
-        private JsonObject userOf(JsonObject command)
+        // The user the command names by `uid`, given to answer; an unknown user is answered code 404.
+        private JsonObject forUser(JsonObject command, Func<JsonObject, JsonObject> answer)
         {
             var uid = command["uid"]?.ToString();
-            return mUsersByDevice.Values.FirstOrDefault(user => user["uid"].ToString() == uid);
+            var user = mUsersByDevice.Values.FirstOrDefault(u => u["uid"].ToString() == uid);
+            return user == null ? new JsonObject { ["code"] = 404 } : answer(user);
         }
 
         // A nickname another user already has is refused (code 56).
-        private JsonObject changeNickname(JsonObject command)
+        private JsonObject changeNickname(JsonObject command, JsonObject user)
         {
-            var user = userOf(command);
-            if (user == null)
-            {
-                return new JsonObject { ["code"] = 404 };
-            }
             var nickname = command["nickname"]?.ToString() ?? string.Empty;
             if (mUsersByDevice.Values.Any(other => other != user && string.Equals(other["nickname"].ToString(), nickname, StringComparison.OrdinalIgnoreCase)))
             {
@@ -152,13 +144,8 @@ namespace GameServerStandIn
         }
 
         // A box costs BOX_PRICE of the score; the boxes of a user give score and a role in turn.
-        private JsonObject unpackBox(JsonObject command)
+        private JsonObject unpackBox(JsonObject user)
         {
-            var user = userOf(command);
-            if (user == null)
-            {
-                return new JsonObject { ["code"] = 404 };
-            }
             long uid = long.Parse(user["uid"].ToString());
             float score = float.Parse(user["score"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
             if (score < BOX_PRICE)

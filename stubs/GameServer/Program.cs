@@ -1,4 +1,4 @@
-// Starts the stand-in game server: GameServer [port] [min-version] [latest-version]
+// Starts the stand-in for the game's HTTP server (json.php): GameServer [port] [min-version] [latest-version]
 using System;
 using System.Threading;
 

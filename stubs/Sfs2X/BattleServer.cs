@@ -1,6 +1,7 @@
 // Stand-in for the game's SmartFoxServer 2X battle zone: a plain in-process server shared by every SmartFox
-// client in the process. It listens on loopback at Port (the SFS_PORT setting, 9933 by default), names the
-// room a user is to join at login (`room_id`), keeps the rooms, and takes extension requests.
+// client in the process. Nothing listens on a socket: it takes the clients whose host is this machine and whose
+// port is Port (the SFS_PORT setting, 9933 by default), names the room a user is to join at login (`room_id`),
+// keeps the rooms, and takes extension requests.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,10 +41,9 @@ namespace Sfs2X.Server
             Instance = new BattleServer();
         }
 
-        public int Port { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("SFS_PORT"), out var port) ? port : 9933;
-        public int RoomCapacity { get; set; } = 2;
+        public int Port { get; } = int.TryParse(Environment.GetEnvironmentVariable("SFS_PORT"), out var port) ? port : 9933;
+        public int RoomCapacity { get; } = 2;
         public bool UdpEnabled { get; set; } = true;
-        public int Pings { get; private set; }
 
         // Every extension request the server took: (user, command, parameters).
         public List<Tuple<User, string, ISFSObject>> Received { get; } = new List<Tuple<User, string, ISFSObject>>();
@@ -74,11 +74,6 @@ namespace Sfs2X.Server
             client.IsConnected = false;
             client.MySelf = null;
             client.Post(SFSEvent.CONNECTION_LOST, "reason", reason);
-        }
-
-        internal void Ping(SmartFox client)
-        {
-            Pings++;
         }
 
         internal void Handle(SmartFox client, IRequest request)
@@ -183,7 +178,7 @@ namespace Sfs2X.Server
             battleOf(RoomOf(user)).Inputs[user] = input;
         }
 
-        // Sends the turns that are due: {frame, inputs: {user id: input}}.
+        // Sends the turns that are due: {inputs: {user id: input}}.
         internal void Tick()
         {
             foreach (var pair in mBattles.ToList())
@@ -200,8 +195,8 @@ namespace Sfs2X.Server
                     {
                         inputs.PutSFSObject(input.Key.Id.ToString(), input.Value);
                     }
+                    battle.Frame++;
                     var turn = new SFSObject();
-                    turn.PutInt("frame", battle.Frame++);
                     turn.PutSFSObject("inputs", inputs);
                     SendExtensionResponse(pair.Key, "turn", turn);
                 }

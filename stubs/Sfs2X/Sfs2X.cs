@@ -88,9 +88,8 @@ namespace Sfs2X
             if (mLagInterval > 0 && IsConnected && mLagClock.Elapsed.TotalSeconds >= mLagInterval)
             {
                 mLagClock.Restart();
-                var ping = Stopwatch.StartNew();
-                BattleServer.Instance.Ping(this);
-                Post(SFSEvent.PING_PONG, "lagValue", (int)ping.ElapsedMilliseconds);
+                // The in-process server answers a ping at once.
+                Post(SFSEvent.PING_PONG, "lagValue", 0);
             }
             // What the server answers meanwhile arrives with the next call, as over a network.
             for (int pending = mEvents.Count; pending > 0; pending--)
@@ -138,12 +137,8 @@ namespace Sfs2X.Core
         }
     }
 
-    public class SFSEvent : BaseEvent
+    public static class SFSEvent
     {
-        public SFSEvent(string type) : base(type)
-        {
-        }
-
         public static readonly string CONNECTION = "connection";
         public static readonly string CONNECTION_LOST = "connectionLost";
         public static readonly string LOGIN = "login";
@@ -314,12 +309,10 @@ namespace Sfs2X.Requests
         {
             UserName = userName;
             ZoneName = zoneName;
-            Parameters = parameters;
         }
 
         public string UserName { get; private set; }
         public string ZoneName { get; private set; }
-        public ISFSObject Parameters { get; private set; }
     }
 
     public class LogoutRequest : IRequest
@@ -346,12 +339,10 @@ namespace Sfs2X.Requests
         {
             Command = extCmd;
             Parameters = parameters;
-            UseUDP = useUDP;
         }
 
         public string Command { get; private set; }
         public ISFSObject Parameters { get; private set; }
-        public bool UseUDP { get; private set; }
     }
 }
 

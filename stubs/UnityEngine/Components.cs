@@ -45,18 +45,14 @@ namespace UnityEngine
     {
         private Color mStartColor;
 
-        public bool isPlaying { get; private set; }
-
         public MainModule main { get { return new MainModule(this); } }
 
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public struct MainModule
@@ -78,23 +74,17 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 
     public class Animator : Behaviour
     {
-        private readonly Dictionary<string, object> mParameters = new Dictionary<string, object>();
-
         public static int StringToHash(string name)
         {
             unchecked
@@ -120,22 +110,10 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            mParameters[name] = value;
         }
 
         public void SetFloat(string name, float value)
         {
-            mParameters[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return mParameters.TryGetValue(name, out var value) && (bool)value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return mParameters.TryGetValue(name, out var value) ? (float)value : 0f;
         }
 
         internal override Component CloneComponent()

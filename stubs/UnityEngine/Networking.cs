@@ -21,7 +21,6 @@ namespace UnityEngine.Networking
         public bool isDone { get { return mTask != null && mTask.IsCompleted; } }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
-        public long responseCode { get; private set; }
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
         public static UnityWebRequest Get(string uri)
@@ -46,9 +45,8 @@ namespace UnityEngine.Networking
                 {
                     using (var response = await client.GetAsync(mUrl).ConfigureAwait(false))
                     {
-                        responseCode = (long)response.StatusCode;
                         downloadHandler.text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                        isHttpError = responseCode >= 400;
+                        isHttpError = (int)response.StatusCode >= 400;
                     }
                 }
                 catch (Exception)

@@ -37,11 +37,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            if (original is GameObject go)
-            {
-                return go.CloneTree(null) as T;
-            }
-            throw new NotSupportedException("only GameObjects are instantiated");
+            return (original as GameObject).CloneTree(null) as T;
         }
 
         public static bool operator ==(Object a, Object b)
@@ -77,12 +73,7 @@ namespace UnityEngine
 
     public enum PrimitiveType
     {
-        Sphere,
         Capsule,
-        Cylinder,
-        Cube,
-        Plane,
-        Quad,
     }
 
     public class GameObject : Object

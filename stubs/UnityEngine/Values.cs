@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's value types and engine services (Vector2/3, Color, Mathf, Time,
-// Application, SystemInfo, LayerMask, Debug-free logging is done by the game itself).
+// Stand-in for the Unity engine's value types and engine services: Vector2/3, Color, Mathf, Time,
+// Application, SystemInfo and LayerMask.
 using System;
 using System.IO;
 

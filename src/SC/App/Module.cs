@@ -30,9 +30,6 @@ namespace SC.App
 	{
 		public WindowAttribute(Type windowType, bool flag)
 		{
-			WindowType = windowType;
 		}
-
-		public Type WindowType { get; private set; }
 	}
 }

@@ -16,11 +16,6 @@ namespace UnityEngine.Events
             mListeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            mListeners.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             mListeners.Clear();

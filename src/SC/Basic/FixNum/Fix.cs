@@ -4,7 +4,7 @@ using UnityEngine;
 namespace SC.Basic.FixNum
 {
 	// Deterministic fixed-point number: a 64-bit integer with 16 fractional bits.
-	public struct Fix : IEquatable<Fix>
+	public struct Fix
 	{
 		public const int FRACTION_BITS = 16;
 		private const long ONE = 1L << FRACTION_BITS;
@@ -101,16 +101,6 @@ namespace SC.Basic.FixNum
 			return a.Raw <= b.Raw;
 		}
 
-		public static bool operator ==(Fix a, Fix b)
-		{
-			return a.Raw == b.Raw;
-		}
-
-		public static bool operator !=(Fix a, Fix b)
-		{
-			return a.Raw != b.Raw;
-		}
-
 		public static explicit operator float(Fix f)
 		{
 			return (float)f.Raw / ONE;
@@ -121,28 +111,13 @@ namespace SC.Basic.FixNum
 			return (int)(f.Raw / ONE);
 		}
 
-		public bool Equals(Fix other)
-		{
-			return Raw == other.Raw;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is Fix other && Equals(other);
-		}
-
 		public override int GetHashCode()
 		{
 			return Raw.GetHashCode();
 		}
-
-		public override string ToString()
-		{
-			return ((float)this).ToString("0.####", System.Globalization.CultureInfo.InvariantCulture);
-		}
 	}
 
-	public struct FixVec2 : IEquatable<FixVec2>
+	public struct FixVec2
 	{
 		public FixVec2(Fix x, Fix y)
 		{
@@ -173,34 +148,9 @@ namespace SC.Basic.FixNum
 			return new FixVec2(a.X * b, a.Y * b);
 		}
 
-		public static bool operator ==(FixVec2 a, FixVec2 b)
-		{
-			return a.X == b.X && a.Y == b.Y;
-		}
-
-		public static bool operator !=(FixVec2 a, FixVec2 b)
-		{
-			return !(a == b);
-		}
-
-		public bool Equals(FixVec2 other)
-		{
-			return this == other;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return obj is FixVec2 other && this == other;
-		}
-
 		public override int GetHashCode()
 		{
 			return unchecked(X.GetHashCode() * 397 ^ Y.GetHashCode());
-		}
-
-		public override string ToString()
-		{
-			return string.Format("({0}, {1})", X, Y);
 		}
 	}
 

@@ -9,12 +9,10 @@ namespace SC.Sync.Controllers
 {
 	public interface IContentVarifiable
 	{
-		int GetContentHashCode();
 	}
 
 	public interface ISyncLogicProcessor
 	{
-		void TickLogicFrame(SyncLogicContext context);
 	}
 
 	// The inputs of one turn, by player session id.
@@ -36,12 +34,6 @@ namespace SC.Sync.Controllers
 	// One turn from the battle server.
 	public class SyncTurnData
 	{
-		public SyncTurnData(int frame)
-		{
-			Frame = frame;
-		}
-
-		public int Frame { get; private set; }
 		public InputDataCollection Inputs { get; } = new InputDataCollection();
 	}
 
@@ -51,11 +43,6 @@ namespace SC.Sync.Controllers
 
 		// What the server confirmed of this client's own input, in order.
 		public List<GSGameInputPayload> ServerPayloads { get; } = new List<GSGameInputPayload>();
-
-		public void PushLocalPayload(GSGameInputPayload payload)
-		{
-			OnPushLocalPayload?.Invoke(payload);
-		}
 
 		public void PushServerPayload(GSGameInputPayload payload)
 		{
@@ -148,13 +135,5 @@ namespace SC.Sync.Controllers
 		{
 			return 0;
 		}
-	}
-}
-
-namespace SC.Sync.Controllers.Logic
-{
-	// A part of a logic object.
-	public interface ILogicComponent
-	{
 	}
 }

@@ -8,9 +8,9 @@ namespace Assets.Target.Common.Tools
 	// Switches for debug output and tools (the DEBUG_NET, DEBUG_NET_DATA and USE_MOBA_EDITOR settings).
 	public static class DebugToggles
 	{
-		public static bool NetLogEnabled { get; set; } = Environment.GetEnvironmentVariable("DEBUG_NET") == "1";
-		public static bool NetDataLogEnabled { get; set; } = Environment.GetEnvironmentVariable("DEBUG_NET_DATA") == "1";
-		public static bool UseMobaEditor { get; set; } = Environment.GetEnvironmentVariable("USE_MOBA_EDITOR") == "1";
+		public static bool NetLogEnabled { get; } = Environment.GetEnvironmentVariable("DEBUG_NET") == "1";
+		public static bool NetDataLogEnabled { get; } = Environment.GetEnvironmentVariable("DEBUG_NET_DATA") == "1";
+		public static bool UseMobaEditor { get; } = Environment.GetEnvironmentVariable("USE_MOBA_EDITOR") == "1";
 	}
 
 	// Times named samples by category.

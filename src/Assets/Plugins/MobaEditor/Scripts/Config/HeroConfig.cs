@@ -14,7 +14,6 @@ namespace Assets.Plugins.MobaEditor.Scripts.Config
 
 	public enum EffectPlayMode
 	{
-		Append,
 		ReplaceByNewName,
 		CheckNameBeforePlay,
 	}

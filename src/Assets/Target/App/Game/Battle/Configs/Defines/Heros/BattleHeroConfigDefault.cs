@@ -132,7 +132,7 @@ namespace Assets.Target.App.Game.Battle.Configs.Defines.Heros
 		{
 			if (!mNamedValues.TryGetValue(name, out var namedValue))
 			{
-				mNamedValues[name] = namedValue = new NamedValue(name);
+				mNamedValues[name] = namedValue = new NamedValue();
 			}
 			if (values.Length > 0)
 			{

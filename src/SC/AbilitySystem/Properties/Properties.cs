@@ -26,7 +26,6 @@ namespace SC.AbilitySystem.Properties
 		{
 			AddScale,
 			SubScale,
-			ConstantAdd,
 			ConstantSub,
 		}
 
@@ -52,8 +51,6 @@ namespace SC.AbilitySystem.Properties
 					return value + value * operand;
 				case ModifiyOperation.SubScale:
 					return value - value * operand;
-				case ModifiyOperation.ConstantAdd:
-					return value + operand;
 				default:
 					return value - operand;
 			}
@@ -106,58 +103,5 @@ namespace SC.AbilitySystem.Properties
 			}
 			return hash;
 		}
-	}
-}
-
-namespace SC.AbilitySystem.States
-{
-	public enum StateType
-	{
-		ChannelLock,
-	}
-
-	public class StateCollection
-	{
-		private readonly HashSet<StateType> mStates = new HashSet<StateType>();
-
-		public bool HasState(StateType state)
-		{
-			return mStates.Contains(state);
-		}
-	}
-}
-
-namespace SC.AbilitySystem.Events
-{
-	using System;
-	using chameleon.sync.controllers.game.actors.role;
-
-	public class AbilityEvents
-	{
-		public event Action<LogicRole> OnUnitDead;
-
-		internal void RaiseUnitDead(LogicRole unit)
-		{
-			OnUnitDead?.Invoke(unit);
-		}
-	}
-}
-
-namespace SC.AbilitySystem.Targets
-{
-	using chameleon.sync.controllers.game.actors.role;
-
-	public enum RuntimeTargetType
-	{
-		None,
-		Unit,
-		Location,
-	}
-
-	public class RuntimeTarget
-	{
-		public RuntimeTargetType Type { get; set; }
-		public LogicRole Unit { get; set; }
-		public FixVec2 Location { get; set; }
 	}
 }

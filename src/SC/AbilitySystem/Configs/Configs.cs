@@ -25,12 +25,6 @@ namespace SC.AbilitySystem.Configs
 
 	public class NamedValue
 	{
-		public NamedValue(string name)
-		{
-			Name = name;
-		}
-
-		public string Name { get; private set; }
 		public LevelValues Content { get; } = new LevelValues();
 	}
 
@@ -93,32 +87,5 @@ namespace SC.AbilitySystem.Configs
 		public LogicRole Owner { get; private set; }
 		public Fix Value { get; private set; }
 		public Fix Remaining { get; set; }
-	}
-}
-
-namespace SC.AbilitySystem.Abilities
-{
-	using SC.AbilitySystem.Configs;
-
-	public enum AbilityBehavior
-	{
-		NoTarget,
-	}
-
-	// One cast of an ability by its caster.
-	public class AbilityInstance
-	{
-		public AbilityInstance(AbilityCfg config, LogicRole caster, int level)
-		{
-			Config = config;
-			Caster = caster;
-			Level = level;
-			RemainingSpellTime = config.SpellTime.Get(level);
-		}
-
-		public AbilityCfg Config { get; private set; }
-		public LogicRole Caster { get; private set; }
-		public int Level { get; private set; }
-		public Fix RemainingSpellTime { get; set; }
 	}
 }
