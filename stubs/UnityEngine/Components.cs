@@ -115,11 +115,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value)
         {
         }
-
-        internal override Component CloneComponent()
-        {
-            return new Animator();
-        }
     }
 
     public class AudioClip : Object
