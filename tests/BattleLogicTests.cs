@@ -115,7 +115,7 @@ public class BattleLogicTests
         Assert.Equal(Fix.Zero, value(mBlue, PropertyKey.Power));
         Assert.False(mBlue.AbilitySystem.IsChannelling(AbilitySystemComponent.AbilityTiggerType.Attack));
         Assert.Equal("hero_jack_trick_attack", mBlue.AbilitySystem.GetAbility(AbilitySystemComponent.AbilityTiggerType.Attack).Name);
-        placeRed(3);
+        placeRed(12); // beyond the attack's range, within the trick attack's
         turns(4, input(InputButton.Fire));
         Assert.Equal(Fix.Zero, value(mRed, PropertyKey.Health));
 
@@ -185,6 +185,12 @@ public class BattleLogicTests
         Assert.Equal(2, LogicSimple2DMoverComponent.MoveStep(new FixVec2(Fix.Ratio(6, 5), Fix.Ratio(5, 2)), new FixVec2(-Fix.One, Fix.One), FRAME, speed, Fix.One, out end));
         Assert.Equal(Fix.Ratio(6, 5), end.X);
         Assert.Equal(0, LogicSimple2DMoverComponent.MoveStep(new FixVec2(Fix.Ratio(6, 5), Fix.Ratio(6, 5)), new FixVec2(-Fix.One, -Fix.One), FRAME, speed, Fix.One, out end));
+        foreach (var straight in new[] { new[] { 15, 12, 0, -1 }, new[] { 94, 15, 1, 0 } })
+        {
+            var at = new FixVec2(Fix.Ratio(straight[0], 5), Fix.Ratio(straight[1], 10));
+            LogicSimple2DMoverComponent.MoveStep(at, new FixVec2(Fix.Ratio(straight[2], 1), Fix.Ratio(straight[3], 1)), FRAME, speed, Fix.One, out end);
+            Assert.Equal(at, end);
+        }
 
         var start = mBlue.Position;
         turns(1, input(InputButton.Move, 0, 1));

@@ -70,6 +70,11 @@ public class BattleRenderTests
         var colors = new Assets.Target.App.Game.Modules.PaintManagerModule().GetColorSchema(1);
         var material = self.Display.Renderers.First().materials[0];
         Assert.Equal(colors.RedMask, material.GetColor("_Color_R"));
+
+        mController.QuitBattle(false);
+        mController.Match();
+        Assert.True(World.RunUntil(() => mController.Battle != null && mController.Battle.Frame > 0));
+        Assert.NotSame(logic, self.LogicBinding);
     }
 
     [Fact]
@@ -163,7 +168,7 @@ public class EffectPlayerTests
     {
         mPlayer.Play(config("a", EffectPlayMode.ReplaceByNewName));
         mPlayer.Play(config("a", EffectPlayMode.ReplaceByNewName));
-        Assert.Single(effects(true));
+        Assert.NotNull(effects(true).Single().Find("particles"));
         mPlayer.OnTickRenderFrame(0f);
         Assert.Single(Agent.effects.transform.Cast<Transform>());
 
@@ -211,5 +216,26 @@ public class EffectPlayerTests
         Assert.False(projectile.IsInitialized);
         Assert.NotNull(projectile.Root.GetComponent<Renderer>());
         Assert.NotNull(effects(false).Single().gameObject.GetComponent<Renderer>());
+
+        var role = new RoleDisplay();
+        role.Init(null, "common");
+        role.MoveActived = true;
+        role.MoveForward = new Vector2(0f, 1f);
+        role.TickRenderFrame(0f);
+        role.AnimState = Assets.Target.App.Game.Battle.Configs.RoleAnimState.Death;
+        Assert.False(role.Renderers.Single().enabled);
+    }
+
+    [Fact]
+    public void BlendTakesEveryChildOfTheSkin()
+    {
+        var bone = new GameObject("bone").AddComponent<Agent>();
+        var skin = new GameObject("skin");
+        new GameObject("mesh").transform.SetParent(skin.transform, false);
+        new GameObject("hair").transform.SetParent(skin.transform, false);
+
+        bone.Blend(skin);
+
+        Assert.Equal(2, bone.transform.childCount);
     }
 }

@@ -76,9 +76,12 @@ public class SmartFoxClientTests
         mClient.logout();
         pump();
         mClient.disconnect();
-
-        Assert.Equal(new[] { "net:Connecting", "net:Connected", "login:Logined", "room:Joined", "room:None", "login:None", "net:Disconnecting" }, mLog);
         Assert.False(smartFox().IsConnected);
+        pump();
+        mClient.connect("127.0.0.1", 9933);
+        pump();
+
+        Assert.Equal(new[] { "net:Connecting", "net:Connected", "login:Logined", "room:Joined", "room:None", "login:None", "net:Disconnecting", "net:None", "net:Connecting", "net:Connected" }, mLog);
     }
 
     [Fact]
@@ -92,6 +95,8 @@ public class SmartFoxClientTests
     [Fact]
     public void ErrorsTakeTheirPaths()
     {
+        mClient.login(BattleRoomAgent.ZONE, "1", "neo", new SFSObject());
+        Assert.Equal(UserLoginState.None, mClient.LoginState);
         mClient.connect("127.0.0.1", 1);
         pump();
         Assert.Equal(new[] { "net:Connecting", "net:None" }, mLog);
@@ -107,9 +112,12 @@ public class SmartFoxClientTests
         Assert.Equal(RoomState.None, mClient.RoomState);
         Assert.Equal("room:None", mLog.Last());
 
+        mClient.login(BattleRoomAgent.ZONE, "1", "neo", new SFSObject());
+        pump();
         BattleServer.Instance.Disconnect(smartFox(), ClientDisconnectionReason.KICK);
         pump();
         Assert.Equal(NetworkClientState.None, mClient.ClientState);
+        Assert.Equal(UserLoginState.None, mClient.LoginState);
     }
 
     [Fact]

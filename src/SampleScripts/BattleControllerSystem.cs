@@ -63,6 +63,9 @@ namespace Assets.Target.App.Game.Systems.Battle
 			mRoomAgent.leaveRoom ();
 			mRoomAgent.disconnect ();
 			mRoomAgent = new BattleRoomAgent ();
+			mRenderRoles.ForEach (renderRole => renderRole.Display.Relese ());
+			mRenderRoles.Clear ();
+			mContext = null;
 		}
 
 		public SyncLogicContext Battle {

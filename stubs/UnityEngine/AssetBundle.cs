@@ -1,6 +1,9 @@
 // Stand-in for Unity's AssetBundle: a bundle file here is a plain view file, one node a line:
-// "path/of/child" or "path/of/child : Component Component". Its asset is a GameObject tree of those nodes.
+// "path/of/child" or "path/of/child : Component Component". Its asset is a GameObject tree of those nodes,
+// or an AudioClip of the asset's name (a sound's bundle is a blank placeholder). As in Unity, a bundle
+// that is loaded can't be loaded again until it is unloaded.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -8,19 +11,30 @@ namespace UnityEngine
 {
     public class AssetBundle : Object
     {
+        private static readonly HashSet<string> sLoaded = new HashSet<string>();
         private string[] mLines;
+        private string mPath;
 
         public static AssetBundle LoadFromFile(string path)
         {
-            if (!File.Exists(path))
+            if (!File.Exists(path) || !sLoaded.Add(Path.GetFullPath(path)))
             {
                 return null;
             }
-            return new AssetBundle { mLines = File.ReadAllLines(path), name = Path.GetFileName(path) };
+            return new AssetBundle { mLines = File.ReadAllLines(path), name = Path.GetFileName(path), mPath = Path.GetFullPath(path) };
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            sLoaded.Remove(mPath);
         }
 
         public T LoadAsset<T>(string assetName) where T : Object
         {
+            if (typeof(T) == typeof(AudioClip))
+            {
+                return new AudioClip { name = assetName } as T;
+            }
             var root = new GameObject(assetName);
             GameObject.SetRoot(root, false);
             foreach (var line in mLines.Where(l => l.Trim().Length > 0))

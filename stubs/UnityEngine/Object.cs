@@ -296,9 +296,13 @@ namespace UnityEngine
             GameObject.SetRoot(gameObject, parent == null && !gameObject.mDestroyed);
         }
 
+        // As Unity's: by index over the children as they are at each step.
         public IEnumerator GetEnumerator()
         {
-            return mChildren.ToList().GetEnumerator();
+            for (int i = 0; i < mChildren.Count; i++)
+            {
+                yield return mChildren[i];
+            }
         }
     }
 

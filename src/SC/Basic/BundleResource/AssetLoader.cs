@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 namespace SC.Basic.BundleResource
@@ -21,7 +22,9 @@ namespace SC.Basic.BundleResource
 				return null;
 			}
 			var bundle = AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, type.ToString(), bundleName));
-			return bundle?.LoadAsset<T>(assetName);
+			var asset = bundle?.LoadAsset<T>(assetName);
+			bundle?.Unload(false);
+			return asset;
 		}
 	}
 
@@ -61,7 +64,7 @@ namespace SC.Basic.BundleResource
 
 		public void Blend(GameObject go)
 		{
-			foreach (Transform child in go.transform)
+			foreach (Transform child in go.transform.Cast<Transform>().ToList())
 			{
 				child.SetParent(transform, false);
 			}

@@ -45,7 +45,7 @@ namespace Assets.Target.App.Game.Controllors
 				return;
 			}
 			var bundleName = mPending.Dequeue();
-			AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, ManifestType.ui.ToString(), bundleName));
+			AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, ManifestType.ui.ToString(), bundleName))?.Unload(false);
 			LoadedCount++;
 			AssetBundleLoadedEvent?.Invoke(this, ManifestType.ui, bundleName);
 		}

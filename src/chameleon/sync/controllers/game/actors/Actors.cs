@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Assets.Plugins.MobaEditor.Scripts.Config;
 using chameleon.sync.controllers.game.actors.role;
 using SC.Basic.BundleResource;
@@ -23,14 +24,16 @@ namespace chameleon.sync.controllers.game.actors
 		public Color BlueMask { get; private set; }
 	}
 
-	// Plays a role's sounds on its body, one AudioSource per sound name.
+	// Plays a role's sounds on its body, one AudioSource per sound name, each clip loaded from its bundle.
 	public class AudioPlayer
 	{
 		private readonly Dictionary<string, AudioSource> mSources = new Dictionary<string, AudioSource>();
+		private readonly ManifestType mType;
 		private GameObject mBody;
 
 		public AudioPlayer(ManifestType type, GameObject go, RenderRole owner)
 		{
+			mType = type;
 			mBody = go;
 		}
 
@@ -43,7 +46,7 @@ namespace chameleon.sync.controllers.game.actors
 			if (!mSources.TryGetValue(config.Name, out var source))
 			{
 				mSources[config.Name] = source = mBody.AddComponent<AudioSource>();
-				source.clip = new AudioClip { name = config.Clip };
+				source.clip = AssetLoader.LoadAsset<AudioClip>(mType, config.Clip, Path.GetFileNameWithoutExtension(config.Clip));
 			}
 			source.Play();
 		}

@@ -149,7 +149,10 @@ namespace Assets.Target.App.Game.Systems.Net
                 case UserLoginState.None:
                     {
                         this.doLogin(zone,uid,uname, extra);
-                        mLoginState = UserLoginState.LoginPending;
+                        if (IsConnected)
+                        {
+                            mLoginState = UserLoginState.LoginPending;
+                        }
                     }
                     break;
                 default:
@@ -273,6 +276,7 @@ namespace Assets.Target.App.Game.Systems.Net
             if (mSmartFoxClient != null)
             {
                 mSmartFoxClient.RemoveAllEventListeners();
+                mSmartFoxClient.AddEventListener(SFSEvent.CONNECTION_LOST, this.onSmartFoxDisconnected);
                 mSmartFoxClient.Disconnect();
             }
         }
@@ -437,6 +441,7 @@ namespace Assets.Target.App.Game.Systems.Net
             }
 
             this.RoomState = RoomState.None;
+            this.LoginState = UserLoginState.None;
             this.onDisconnected();
         }
         protected void onSmartFoxLogin(BaseEvent evt)

@@ -138,6 +138,7 @@ namespace chameleon.sync.controllers.game.actors.role
             if (null == body)
             {
                 SCLogger.LogError("body Transform of the role {0} could not be found", nickName);
+                body = Root.transform;
             }
             m_Animator = body.GetComponent<Animator>();
 
@@ -201,7 +202,7 @@ namespace chameleon.sync.controllers.game.actors.role
         private void OnChangeAnimState(RoleAnimState state)
         {
             int layer = 0;
-            if (AnimStateHashDict != null)
+            if (AnimStateHashDict != null && null != m_Animator)
             {
                 var statehash = AnimStateHashDict[state];
                 if (m_Animator.HasState(layer, statehash))
@@ -296,7 +297,7 @@ namespace chameleon.sync.controllers.game.actors.role
 
         private void SetAnimStateParamters_MoveActived()
         {
-            m_Animator.SetBool("Moving", MoveActived);
+            m_Animator?.SetBool("Moving", MoveActived);
         }
 
         private void SetAnimStateParamters_Forward()
@@ -310,8 +311,8 @@ namespace chameleon.sync.controllers.game.actors.role
             var product  = Vector3.Dot(moveDir, faceDir);
             var outer    = Vector3.Cross(moveDir,   faceDir);
             
-            m_Animator.SetFloat("ForwardDot", product);
-            m_Animator.SetFloat("ForwardCross", outer.y);
+            m_Animator?.SetFloat("ForwardDot", product);
+            m_Animator?.SetFloat("ForwardCross", outer.y);
         }
 
 

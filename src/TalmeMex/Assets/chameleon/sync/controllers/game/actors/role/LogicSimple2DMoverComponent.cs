@@ -80,7 +80,7 @@ namespace chameleon.sync.controllers.game.actors.role
             {
                 isNormal = true;
 
-                FixVec2 realForward = new FixVec2(forward.X > Fix.Zero ? Fix.One :-Fix.One, forward.Y > Fix.Zero ? Fix.One : -Fix.One);
+                FixVec2 realForward = new FixVec2(forward.X > Fix.Zero ? Fix.One : forward.X < Fix.Zero ? -Fix.One : Fix.Zero, forward.Y > Fix.Zero ? Fix.One : forward.Y < Fix.Zero ? -Fix.One : Fix.Zero);
 
                 forward = new FixVec2(realForward.X, Fix.Zero);
                 targetPosition = startPosition + forward * actualMoveSpeed;
