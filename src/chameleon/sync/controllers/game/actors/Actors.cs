@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using Assets.Plugins.MobaEditor.Scripts.Config;
 using chameleon.sync.controllers.game.actors.role;
 using SC.Basic.BundleResource;
+using SC.UnityExtention;
 using UnityEngine;
 
 namespace chameleon.sync.controllers.game.actors
@@ -46,7 +46,7 @@ namespace chameleon.sync.controllers.game.actors
 			if (!mSources.TryGetValue(config.Name, out var source))
 			{
 				mSources[config.Name] = source = mBody.AddComponent<AudioSource>();
-				source.clip = AssetLoader.LoadAsset<AudioClip>(mType, config.Clip, Path.GetFileNameWithoutExtension(config.Clip));
+				source.clip = AssetLoader.LoadAsset<AudioClip>(mType, config.Clip, config.Clip.GetAssetNameFromBundleName());
 			}
 			source.Play();
 		}
