@@ -17,11 +17,12 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path)
         {
-            if (!File.Exists(path) || !sLoaded.Add(Path.GetFullPath(path)))
+            var fullPath = Path.GetFullPath(path);
+            if (!File.Exists(path) || !sLoaded.Add(fullPath))
             {
                 return null;
             }
-            return new AssetBundle { mLines = File.ReadAllLines(path), name = Path.GetFileName(path), mPath = Path.GetFullPath(path) };
+            return new AssetBundle { mLines = File.ReadAllLines(path), name = Path.GetFileName(path), mPath = fullPath };
         }
 
         public void Unload(bool unloadAllLoadedObjects)
