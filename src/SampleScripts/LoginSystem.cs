@@ -262,9 +262,9 @@ namespace Assets.Target.App.Game.Systems.Login
 				sessionSys.User.Points = (int)pointsObj.ValueAsLong ();
 			}
 
-			JSONObject TutorialStageObj = response.Data.GetField ("tutorialstage");
-			if (TutorialStageObj != null && TutorialStageObj.IsString) {
-				sessionSys.User.TutorialStage = (int)TutorialStageObj.ValueAsFloat ();
+			JSONObject tutorialStageObj = response.Data.GetField ("tutorialstage");
+			if (tutorialStageObj != null && tutorialStageObj.IsString) {
+				sessionSys.User.TutorialStage = (int)tutorialStageObj.ValueAsFloat ();
 			}
 
 			JSONObject regtimeObj = response.Data.GetField ("reg_time");

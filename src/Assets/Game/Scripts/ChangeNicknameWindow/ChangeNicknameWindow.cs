@@ -86,9 +86,9 @@ namespace Target.App.Game.Views
 				return;
 			}
             
-			var bool1 = response.Data.HasField("code");
-			var bool2 = response.Data.HasField("nickname");
-			if (bool1 && !bool2)
+			var hasCode = response.Data.HasField("code");
+			var hasNickname = response.Data.HasField("nickname");
+			if (hasCode && !hasNickname)
 			{
 				var value = response.Data["code"];
 				if (null != value && value.IsNumber)
@@ -109,16 +109,16 @@ namespace Target.App.Game.Views
 				}
 			}
             
-			if (bool2)
+			if (hasNickname)
 			{
 				var value = response.Data["nickname"];
 				if (null != value && value.IsString)
 				{
 					HttpClient.singleton.Session.Nickname = value.ValueAsString();
-					var window = SC.App.Module.FindModule<Assets.Target.App.Game.Systems.GameLobby.GameLobbySystem>();
-					if (null != window)
+					var lobbySystem = SC.App.Module.FindModule<Assets.Target.App.Game.Systems.GameLobby.GameLobbySystem>();
+					if (null != lobbySystem)
 					{
-						window.targetWindow.RefreshUI();
+						lobbySystem.targetWindow.RefreshUI();
 					}
 					SetInteractable(true);
 					Close();

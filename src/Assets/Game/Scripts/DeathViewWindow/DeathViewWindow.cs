@@ -61,7 +61,7 @@ namespace Target.App.Game.Views
             }
         }
 
-        protected void OnUpdate(Int64 deltaTime)
+        protected void OnUpdate(Int64 frameCount)
         {
             if (LogicRole.Self != null)
             {

@@ -17,12 +17,12 @@ namespace SC.AbilitySystem.Actions.NoneInstantActions
 		private Fix mTravelled;
 		private Fix mThinkTime;
 
-		public LinearProjectileAction(AbilityInstance ability, string bundlePath, Fix speed, FixVec2 target, Fix range)
+		public LinearProjectileAction(AbilityInstance ability, string bundlePath, Fix speed, FixVec2 start, Fix range)
 		{
 			mAbility = ability;
 			BundlePath = bundlePath;
 			mSpeed = speed;
-			Position = target;
+			Position = start;
 			mRange = range;
 		}
 

@@ -144,7 +144,7 @@ namespace Target.App.Game.Views
 			}
 			return mPaintManagerModule;
 		}
-		protected void OnUpdate(long deltaTime)
+		protected void OnUpdate(long frameCount)
 		{
 			if (LogicRole.Self != null && getPaintMgrModule() != null)
 			{
@@ -152,11 +152,11 @@ namespace Target.App.Game.Views
 								com.chameleon.moba.entitys.Faction.Blue : com.chameleon.moba.entitys.Faction.Red);
 				var color = mPaintManagerModule.GetFactionColor((byte)roleFaction);
 				color.a = 0.55f;
-				var MaxHealth = LogicRole.Self.AbilitySystem.Properties[SC.AbilitySystem.Properties.PropertyKey.Health].Value
+				var healthRatio = LogicRole.Self.AbilitySystem.Properties[SC.AbilitySystem.Properties.PropertyKey.Health].Value
 											/
 				LogicRole.Self.AbilitySystem.Properties[SC.AbilitySystem.Properties.PropertyKey.MaxHealth].Value;
 						
-				SC.Basic.FixNum.Fix persent = MaxHealth * SC.Basic.FixNum.Fix.Ratio(100, 1);
+				SC.Basic.FixNum.Fix persent = healthRatio * SC.Basic.FixNum.Fix.Ratio(100, 1);
 				var percent = (float)persent;
 				if (percent < 30)
 				{

@@ -85,14 +85,14 @@ namespace chameleon.sync.controllers.game.actors.role
             if (FixHelper.ToNoneFix(moveForward)==Vector2.zero&&FixHelper.ToNoneFix(faceForward)==Vector2.zero)
                 return;
 
-            bool isDead = false;
+            bool cannotMove = false;
             if (AbilitySystem.IsOwnerDead)
-                isDead = true;
+                cannotMove = true;
 
             if (AbilitySystem.States.HasState(SC.AbilitySystem.States.StateType.ChannelLock))
-                isDead = true;
+                cannotMove = true;
  
-            if (isDead)
+            if (cannotMove)
             {
                 MoveActived = false;
                 return;

@@ -68,22 +68,22 @@ namespace chameleon.sync.controllers.game.actors.role
         /// <param name="forward">移动方向</param>
         public static int MoveStep(FixVec2 startPosition, FixVec2 forward, Fix fixTime, Fix moveSpeed, Fix moveSpeedFactionScale, out FixVec2 endPosition)
         {
-            Fix actualMoveSpeed = moveSpeed * moveSpeedFactionScale * fixTime;
+            Fix moveDistance = moveSpeed * moveSpeedFactionScale * fixTime;
 
-            FixVec2 targetPosition = startPosition + forward * actualMoveSpeed;
+            FixVec2 targetPosition = startPosition + forward * moveDistance;
 
-            bool isNormal = false;
+            bool isSliding = false;
 
             bool hitSth = Map.Instance.IsBlocked(targetPosition);
             //撞墙状态下，优先横向方向移动：检查横向
             if (hitSth)
             {
-                isNormal = true;
+                isSliding = true;
 
                 FixVec2 realForward = new FixVec2(forward.X > Fix.Zero ? Fix.One : forward.X < Fix.Zero ? -Fix.One : Fix.Zero, forward.Y > Fix.Zero ? Fix.One : forward.Y < Fix.Zero ? -Fix.One : Fix.Zero);
 
                 forward = new FixVec2(realForward.X, Fix.Zero);
-                targetPosition = startPosition + forward * actualMoveSpeed;
+                targetPosition = startPosition + forward * moveDistance;
                 hitSth = Map.Instance.IsBlocked(targetPosition);
 
                 //横向成功 使用横向
@@ -91,7 +91,7 @@ namespace chameleon.sync.controllers.game.actors.role
                 {
                     //横向失败 使用纵向
                     forward = new FixVec2(Fix.Zero, realForward.Y);
-                    targetPosition = startPosition + forward * actualMoveSpeed;
+                    targetPosition = startPosition + forward * moveDistance;
                     hitSth = Map.Instance.IsBlocked(targetPosition);
                 }
             }
@@ -101,7 +101,7 @@ namespace chameleon.sync.controllers.game.actors.role
             if (hitSth)
                 return 0;
 
-            return isNormal? 2:1;
+            return isSliding? 2:1;
         }
     }
 

@@ -82,22 +82,22 @@ namespace Assets.Target.App.Game.Battle.Actors.Component
 		public void QueryHeroConfig()
 		{
 			mConfig = BattleHeroConfigDefault.GetConfig(Owner.HeroName);
-			Properties[PropertyKey.MaxHealth].BaseValue = level(BattleHeroConfigDefault.ValueNames.hero_hp_max) + level(BattleHeroConfigDefault.ValueNames.hero_hp_grow);
+			Properties[PropertyKey.MaxHealth].BaseValue = levelOneValue(BattleHeroConfigDefault.ValueNames.hero_hp_max) + levelOneValue(BattleHeroConfigDefault.ValueNames.hero_hp_grow);
 			Properties[PropertyKey.Health].BaseValue = Properties[PropertyKey.MaxHealth].BaseValue;
-			Properties[PropertyKey.MaxPower].BaseValue = level(BattleHeroConfigDefault.ValueNames.hero_power_max) + level(BattleHeroConfigDefault.ValueNames.hero_power_grow);
+			Properties[PropertyKey.MaxPower].BaseValue = levelOneValue(BattleHeroConfigDefault.ValueNames.hero_power_max) + levelOneValue(BattleHeroConfigDefault.ValueNames.hero_power_grow);
 			Properties[PropertyKey.Power].BaseValue = Fix.Zero;
-			Properties[PropertyKey.MaxMana].BaseValue = level(BattleHeroConfigDefault.ValueNames.hero_mana_max);
+			Properties[PropertyKey.MaxMana].BaseValue = levelOneValue(BattleHeroConfigDefault.ValueNames.hero_mana_max);
 			Properties[PropertyKey.Mana].BaseValue = Properties[PropertyKey.MaxMana].BaseValue;
-			Properties[PropertyKey.MoveSpeed].BaseValue = level(BattleHeroConfigDefault.ValueNames.hero_move_speed);
-			Properties[PropertyKey.MaxMoveSpeed].BaseValue = level(BattleHeroConfigDefault.ValueNames.hero_move_speed_max);
-			Properties[PropertyKey.MinMoveSpeed].BaseValue = level(BattleHeroConfigDefault.ValueNames.hero_move_speed_min);
+			Properties[PropertyKey.MoveSpeed].BaseValue = levelOneValue(BattleHeroConfigDefault.ValueNames.hero_move_speed);
+			Properties[PropertyKey.MaxMoveSpeed].BaseValue = levelOneValue(BattleHeroConfigDefault.ValueNames.hero_move_speed_max);
+			Properties[PropertyKey.MinMoveSpeed].BaseValue = levelOneValue(BattleHeroConfigDefault.ValueNames.hero_move_speed_min);
 			Properties[PropertyKey.MoveSpeedFactionScale].BaseValue = Fix.One;
-			Properties[PropertyKey.ArmorAttackBonus].BaseValue = level(BattleHeroConfigDefault.ValueNames.hero_attack_projectile_damage_grow);
+			Properties[PropertyKey.ArmorAttackBonus].BaseValue = levelOneValue(BattleHeroConfigDefault.ValueNames.hero_attack_projectile_damage_grow);
 			mAbilities[AbilityTiggerType.Attack] = mConfig.AttackAbility;
 			mAbilities[AbilityTiggerType.Trick] = mConfig.TrickAbility;
 		}
 
-		private Fix level(BattleHeroConfigDefault.ValueNames name)
+		private Fix levelOneValue(BattleHeroConfigDefault.ValueNames name)
 		{
 			return mConfig.GetNamedValueByLevel(name.ToString(), 1);
 		}
