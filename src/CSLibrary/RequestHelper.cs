@@ -5,14 +5,14 @@ public static class RequestHelper
 {
 	public static void LoadedBattle(int playerId) {
 		c2c_BattleLoaded req = new c2c_BattleLoaded ();
-		req.setPlayerid ((int)playerId);
+		req.setPlayerid (playerId);
 		BattleRoomAgent.singleton.sendRequest<c2c_BattleLoaded> (req);
 	}
 
 	public static void ReportBattle(int playerId, float owner, float enemy) {
 		Req_BattleReport req = new Req_BattleReport ();
 
-		req.setPlayerid ((int)playerId);
+		req.setPlayerid (playerId);
 		req.setOwner (owner);
 		req.setEnemy (enemy);
 

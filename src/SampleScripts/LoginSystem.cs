@@ -78,13 +78,12 @@ namespace Assets.Target.App.Game.Systems.Login
 		}
 
 		private void doLoadBundles() {		
-			var loader = AssetBundlePreloader.singleton;
-			loader.AssetBundleLoadedEvent += onAssetBundleLoaded;
+			AssetBundlePreloader.singleton.AssetBundleLoadedEvent += onAssetBundleLoaded;
 			AssetBundlePreloader.singleton.BeginLoad ();
 		}
 
 		private void onAssetBundleLoaded(AssetBundlePreloader preloader, SC.Basic.BundleResource.ManifestType type, string bundleName) {
-			float progress = (float)preloader.LoadedCount / (float)preloader.Count;
+			float progress = (float)preloader.LoadedCount / preloader.Count;
 
 			if (progress >= 1f) {
 				mPreloadPassed = true;
@@ -259,7 +258,7 @@ namespace Assets.Target.App.Game.Systems.Login
 
 			JSONObject pointsObj = response.Data.GetField ("points");
 			if (pointsObj != null && pointsObj.IsString) {
-				sessionSys.User.Points = (int)pointsObj.ValueAsLong ();
+				sessionSys.User.Points = pointsObj.ValueAsLong ();
 			}
 
 			JSONObject tutorialStageObj = response.Data.GetField ("tutorialstage");

@@ -9,7 +9,7 @@ namespace Assets.Target.App.Game.Systems.Net
 	public class NetSystem : BaseSystem
 	{		
 		private HttpClient mHttpClient;		
-		private SFSClient mSFSClient = new SFSClient();
+		private SFSClient mSFSClient;
 
 		public NetSystem (SystemManager systemMgr) : base(systemMgr)
 		{			

@@ -48,10 +48,8 @@ namespace UT_Modules {
 				}					
 
 				JSONObject costObj = response.Data["cost"];
-				float cost;
 				if(costObj != null) {
-					cost = costObj.ValueAsFloat();
-					HttpClient.singleton.Session.Score -= Mathf.Abs (cost);
+					HttpClient.singleton.Session.Score -= Mathf.Abs (costObj.ValueAsFloat());
 				}
 
 				HitData hitData = new HitData ();

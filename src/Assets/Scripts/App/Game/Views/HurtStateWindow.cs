@@ -156,8 +156,7 @@ namespace Target.App.Game.Views
 											/
 				LogicRole.Self.AbilitySystem.Properties[SC.AbilitySystem.Properties.PropertyKey.MaxHealth].Value;
 						
-				SC.Basic.FixNum.Fix persent = healthRatio * SC.Basic.FixNum.Fix.Ratio(100, 1);
-				var percent = (float)persent;
+				var percent = (float)(healthRatio * SC.Basic.FixNum.Fix.Ratio(100, 1));
 				if (percent < 30)
 				{
 					ShowLevel(3, color);		

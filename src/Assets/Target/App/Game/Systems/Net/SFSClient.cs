@@ -109,8 +109,7 @@ namespace Assets.Target.App.Game.Systems.Net
         }
         public void reconnect()
         {
-            NetworkClientState state = mClientState;
-            switch (state)
+            switch (mClientState)
             {
                 case NetworkClientState.None:
                     {
@@ -126,8 +125,7 @@ namespace Assets.Target.App.Game.Systems.Net
         }
         public void disconnect()
         {
-            NetworkClientState state = mClientState;
-            switch (state)
+            switch (mClientState)
             {
                 case NetworkClientState.Connected:
                     {
@@ -143,8 +141,7 @@ namespace Assets.Target.App.Game.Systems.Net
         }
         public void login(string zone,string uid, string uname,SFSObject extra)
         {
-            UserLoginState state = mLoginState;
-            switch (state)
+            switch (mLoginState)
             {
                 case UserLoginState.None:
                     {
@@ -164,8 +161,7 @@ namespace Assets.Target.App.Game.Systems.Net
         }
         public void logout()
         {
-            UserLoginState state = mLoginState;
-            switch (state)
+            switch (mLoginState)
             {
                 case UserLoginState.Logined:
                     {

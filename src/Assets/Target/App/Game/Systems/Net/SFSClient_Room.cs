@@ -74,8 +74,7 @@ namespace Assets.Target.App.Game.Systems.Net
 
         public void joinRoom()
         {
-            RoomState state = mRoomState;
-            switch (state)
+            switch (mRoomState)
             {
                 case RoomState.None:
                     {
@@ -130,8 +129,7 @@ namespace Assets.Target.App.Game.Systems.Net
        
         public void leaveRoom()
         {
-            RoomState state = mRoomState;
-            switch (state)
+            switch (mRoomState)
             {
                 case RoomState.Joined:
                     {

@@ -41,12 +41,10 @@ namespace chameleon.sync.controllers.game.actors.projectile
                     nickName = Owner.Session.DisplayName;
                 }
 
-                var bundlePath = m_bundlePath;
-
                 // load from assetbundle
                 var agent = SC.Basic.BundleResource.Agent.Create<SC.Basic.BundleResource.Agent>(
                                 SC.Basic.BundleResource.ManifestType.hero,
-                                bundlePath,
+                                m_bundlePath,
                                 $"Projectile_Asset_{nickName}",
                                 m_parent.gameObject,
                                 true,

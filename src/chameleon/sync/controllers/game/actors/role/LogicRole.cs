@@ -61,8 +61,7 @@ namespace chameleon.sync.controllers.game.actors.role
 
 		public override int GetTransformHashCode()
 		{
-            int result=base.GetTransformHashCode();        
-			return result;
+			return base.GetTransformHashCode();
 		}
 		
 		public override int GetPropertyHashCode()
