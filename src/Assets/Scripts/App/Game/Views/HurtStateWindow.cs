@@ -148,7 +148,7 @@ namespace Target.App.Game.Views
 		{
 			if (LogicRole.Self != null && getPaintMgrModule() != null)
 			{
-				var  roleFaction = (LogicRole.Self.Session.Faction == 1 ? 
+				var  roleFaction = (LogicRole.Self.Session.Faction == (byte)com.chameleon.moba.entitys.Faction.Blue ? 
 								com.chameleon.moba.entitys.Faction.Blue : com.chameleon.moba.entitys.Faction.Red);
 				var color = mPaintManagerModule.GetFactionColor((byte)roleFaction);
 				color.a = 0.55f;

@@ -284,7 +284,7 @@ namespace Assets.Target.App.Game.Battle.Configs.Defines.Heros
 
             ability.EventHandlers.OnChannelStart = action =>
             {
-                var target = action.Caster.Position + action.Caster.FaceForward * Fix.Ratio(1000, 1000);
+                var target = action.Caster.Position + action.Caster.FaceForward * Fix.One;
                 var projectile = new LinearProjectileAction(action, "jack/prefab/projectile.assetbundle", this.GetNamedValueByLevel(ValueNames.hero_trick_attack_projectile_speed.ToString(), action.Level), target, this.GetNamedValueByLevel(ValueNames.hero_trick_attack_projectile_range.ToString(), action.Level));
                 projectile.Target.Type = RuntimeTargetType.None;
                 projectile.ThinkIterval = this.GetNamedValueByLevel(ValueNames.hero_trick_attack_projectile_think_interval.ToString(), action.Level);
