@@ -99,7 +99,7 @@ public static class Host
             return;
         }
         var slash = parts[1].IndexOf('/');
-        var root = GameObject.SceneRoots().LastOrDefault(go => go.activeSelf && go.name == parts[1].Substring(0, slash) + "(Clone)");
+        var root = slash < 0 ? null : GameObject.SceneRoots().LastOrDefault(go => go.activeSelf && go.name == parts[1].Substring(0, slash) + "(Clone)");
         var node = root?.transform.Find(parts[1].Substring(slash + 1));
         if (node == null)
         {
@@ -109,7 +109,7 @@ public static class Host
         {
             node.gameObject.GetComponent<Button>()?.onClick.Invoke();
         }
-        else if (parts[0] == "type" && parts.Length > 2)
+        else if (parts[0] == "type" && parts.Length > 2 && node.gameObject.GetComponent<InputField>() != null)
         {
             node.gameObject.GetComponent<InputField>().text = parts[2];
         }

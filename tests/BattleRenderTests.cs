@@ -70,6 +70,8 @@ public class BattleRenderTests
         var colors = new Assets.Target.App.Game.Modules.PaintManagerModule().GetColorSchema(1);
         var material = self.Display.Renderers.First().materials[0];
         Assert.Equal(colors.RedMask, material.GetColor("_Color_R"));
+        self.Display.AssignLayer("UI");
+        Assert.Equal(LayerMask.NameToLayer("UI"), self.Display.LayerID);
 
         mController.QuitBattle(false);
         mController.Match();
@@ -224,6 +226,13 @@ public class EffectPlayerTests
         role.TickRenderFrame(0f);
         role.AnimState = Assets.Target.App.Game.Battle.Configs.RoleAnimState.Death;
         Assert.False(role.Renderers.Single().enabled);
+
+        var configs = (System.Collections.Generic.Dictionary<string, HeroConfig>)typeof(HeroConfigManager).GetField("mConfigs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(HeroConfigManager.Instance);
+        configs["skinless"] = new HeroConfig { ModelDict = { ["Default"] = new ModelConfig { BoneAssetBundleName = "jack/prefab/bone.assetbundle", SkinAssetBundleName = "nothing/here.assetbundle" } } };
+        configs["weaponless"] = new HeroConfig { ModelDict = { ["Default"] = new ModelConfig { BoneAssetBundleName = "jack/prefab/bone.assetbundle", SkinAssetBundleName = "jack/prefab/skin.assetbundle" } } };
+        new RoleDisplay().Init(null, "skinless");
+        new RoleDisplay().Init(null, "weaponless");
+        Assert.DoesNotContain(Agent.roles.transform.Cast<Transform>(), t => t.name.Contains("_asset_"));
     }
 
     [Fact]

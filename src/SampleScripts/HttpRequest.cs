@@ -99,6 +99,7 @@ namespace Assets.Target.App.Game.Systems.Net
 		static IEnumerator questCore(HttpRequest request, UniRx.IObserver<HttpResponse> observer, CancellationToken cancellationToken) {
 			UnityWebRequest webRequest = request.makeWebRequest ();
 			if(cancellationToken.IsCancellationRequested) {
+				webRequest.Dispose ();
 				yield break;
 			}
 
@@ -118,10 +119,14 @@ namespace Assets.Target.App.Game.Systems.Net
 
 					if (webRequest.isNetworkError) {
 						observer.OnNext (response);
+						observer.OnCompleted ();
+						CriticalEvent.End(CriticalEventType.Network, string.Format("HttpClient.send[{0}]", request.Name));
 						yield break;
 					}
 					else if (webRequest.isHttpError) {
 						observer.OnNext (response);
+						observer.OnCompleted ();
+						CriticalEvent.End(CriticalEventType.Network, string.Format("HttpClient.send[{0}]", request.Name));
 						yield break;
 					}						
 				} 

@@ -172,6 +172,7 @@ namespace chameleon.sync.controllers.game.actors
         public void AssignLayer(int layerId)
         {
             TrySetLayer(Root.transform, layerId);
+            LayerID = layerId;
             var layer = LayerMask.LayerToName(layerId);
             OnAssignLayer(layer);
         }

@@ -89,6 +89,7 @@ namespace chameleon.sync.controllers.game.actors.role
                             10f);
             if (null == skin)
             {
+                bone.Destroy();
                 return false;
             }
 
@@ -102,6 +103,8 @@ namespace chameleon.sync.controllers.game.actors.role
                             10f);
             if (null == weapon)
             {
+                bone.Destroy();
+                skin.Destroy();
                 return false;
             }
 
