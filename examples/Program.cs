@@ -109,9 +109,9 @@ public static class Host
         {
             node.gameObject.GetComponent<Button>()?.onClick.Invoke();
         }
-        else if (parts[0] == "type" && parts.Length > 2 && node.gameObject.GetComponent<InputField>() != null)
+        else if (parts[0] == "type" && parts.Length > 2 && node.gameObject.GetComponent<InputField>() is InputField input)
         {
-            node.gameObject.GetComponent<InputField>().text = parts[2];
+            input.text = parts[2];
         }
     }
 }
